@@ -1,0 +1,1692 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal unsafe partial class Module
+{
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void delete(void* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* @new(uint p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int CloseHandle(void* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int ReadFile(void* p0, void* p1, uint p2, [Out] uint* p3, [Out] _OVERLAPPED* p4);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* CreateFileA(sbyte* p0, uint p1, uint p2, [Out] _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* memcpy(void* p0, void* p1, uint p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* memset(void* p0, int p1, uint p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DeleteObject(void* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DeleteDC(HDC__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int SetStretchBltMode(HDC__* p0, int p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* SelectObject(HDC__* p0, void* p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int GetMapMode(HDC__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int SetMapMode(HDC__* p0, int p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HDC__* CreateCompatibleDC(HDC__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int GetObjectA(void* p0, int p1, void* p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, int p3, int p4, uint p5);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint SetPixel(HDC__* p0, int p1, int p2, uint p3);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint GetPixel(HDC__* p0, int p1, int p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DirectDrawCreate(_GUID* p0, [Out] [Optional] IDirectDraw** p1, [Optional] IUnknown* p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int GetSystemMetrics(int p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern ushort RegisterClassA(tagWNDCLASSA* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void Sleep(uint p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void PostQuitMessage(int p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int ShowCursor(int p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DestroyWindow(HWND__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int WaitMessage();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DispatchMessageA(tagMSG* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int TranslateMessage(tagMSG* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HWND__* SetFocus(HWND__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int UpdateWindow(HWND__* p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int ShowWindow(HWND__* p0, int p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void gd();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void ge();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void gf();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void gg();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int abs(int p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern double sqrt(double p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint timeGetTime();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern void srand(uint p0);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int rand();
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int DirectSoundCreate(_GUID* p0, [Out] [Optional] IDirectSound** p1, [Optional] IUnknown* p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint mmioAscend(HMMIO__* p0, [Out] _MMCKINFO* p1, uint p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern int mmioRead(HMMIO__* p0, sbyte* p1, int p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint mmioClose(HMMIO__* p0, uint p1);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint mmioDescend(HMMIO__* p0, [Out] [Optional] _MMCKINFO* p1, [In] _MMCKINFO* p2, uint p3);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern HMMIO__* mmioOpenA(sbyte* p0, [Out] _MMIOINFO* p1, uint p2);
+    [SuppressUnmanagedCodeSecurity]
+    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+    public static extern uint _WinMainCRTStartup();
+
+    [SpecialName]
+    public static CBmpFileReader* bp(CBmpFileReader* h)
+    {
+        *(int*)((long)h + 1080L) = 0;
+        return h;
+    }
+
+    public static void bq(CBmpFileReader* h)
+    {
+        delete(*(void**)((long)h + 1080L));
+    }
+
+    [SpecialName]
+    public static CBmpFileReader2* bu(CBmpFileReader2* h)
+    {
+        *(void**)h = null;
+        *(void**)((long)h + 8L) = null;
+        *(void**)((long)h + 4L) = null;
+        return h;
+    }
+
+    public static void bv(CBmpFileReader2* h)
+    {
+        if (*(void**)h != null)
+        {
+            DeleteObject(*(void**)h);
+        }
+    }
+
+    public static int bw(CBmpFileReader2* h, IDirectDrawSurface* surface)
+    {
+        int result = 0;
+        return result;
+    }
+
+    public static int bw(CBmpFileReader2* i, IDirectDrawSurface* surface, int w, int h, int x, int y)
+    {
+        int result = bw(i, surface, w, h, w, h, x, y);
+        return result;
+    }
+
+    public static int cg(CBaseSprite* h)
+    {
+        int result = *(int*)((long)h + 8L);
+        return result;
+    }
+
+    public static int ch(CBaseSprite* h)
+    {
+        int result = *(int*)((long)h + 16L);
+        return result;
+    }
+
+    public static int ci(CBaseSprite* h)
+    {
+        int result = *(int*)((long)h + 12L);
+        return result;
+    }
+
+    public static sbyte cl(SidePanel* h)
+    {
+        sbyte result = *(sbyte*)((long)h + 104L);
+        return result;
+    }
+
+    [SpecialName]
+    public static Level* cm(Level* h)
+    {
+        *(int*)((long)h + 52L) = 1;
+        *(int*)((long)h + 44L) = 0;
+        *(int*)h = 0;
+        *(int*)((long)h + 4L) = 0;
+        *(int*)((long)h + 8L) = 0;
+        *(byte*)((long)h + 12L) = 0;
+        *(int*)((long)h + 16L) = 0;
+        *(byte*)((long)h + 20L) = 0;
+        *(int*)((long)h + 24L) = 0;
+        *(int*)((long)h + 28L) = 0;
+        *(byte*)((long)h + 64L) = 0;
+        *(byte*)((long)h + 40L) = 0;
+        *(byte*)((long)h + 65L) = 1;
+        *(byte*)((long)h + 34L) = 0;
+        *(byte*)((long)h + 35L) = 0;
+        *(byte*)((long)h + 36L) = 0;
+        *(byte*)((long)h + 33L) = 0;
+        *(byte*)((long)h + 38L) = 0;
+        *(byte*)((long)h + 37L) = 0;
+        *(byte*)((long)h + 39L) = 0;
+        for (var j = 0; j < 15; j++)
+        {
+            for (var i = 0; i < 7; i++)
+            {
+                *(int*)((long)h + 68L + (long)j * 28L + (long)i * 4L) = 0;
+            }
+        }
+
+        return h;
+    }
+
+    public static void cn(Level* h)
+    {
+        *(int*)h = 0;
+        *(int*)((long)h + 4L) = 0;
+        *(int*)((long)h + 8L) = 0;
+        *(byte*)((long)h + 12L) = 0;
+        *(int*)((long)h + 16L) = 0;
+        *(byte*)((long)h + 20L) = 0;
+        *(int*)((long)h + 24L) = 0;
+        *(int*)((long)h + 28L) = 0;
+        *(byte*)((long)h + 64L) = 0;
+        *(byte*)((long)h + 40L) = 0;
+        *(byte*)((long)h + 65L) = 1;
+        *(byte*)((long)h + 34L) = 0;
+        *(byte*)((long)h + 35L) = 0;
+        *(byte*)((long)h + 36L) = 0;
+        *(byte*)((long)h + 33L) = 0;
+        *(byte*)((long)h + 38L) = 0;
+        *(byte*)((long)h + 37L) = 0;
+        *(byte*)((long)h + 39L) = 0;
+        for (var j = 0; j < 15; j++)
+        {
+            for (var i = 0; i < 7; i++)
+            {
+                *(int*)((long)h + 68L + (long)j * 28L + (long)i * 4L) = 0;
+            }
+        }
+    }
+
+    public static void co(Level* h, int level, int levelSet)
+    {
+        cn(h);
+        *(int*)((long)h + 52L) = level;
+        *(int*)((long)h + 44L) = levelSet;
+        cp(h);
+        if (*(int*)((long)h + 44L) == 1)
+        {
+            *(int*)((long)h + 48L) = 3;
+        }
+        else
+        {
+            *(int*)((long)h + 48L) = 3;
+        }
+    }
+
+    public static void cp(Level* h)
+    {
+        int i;
+
+        if (*(int*)((long)h + 44L) == 0)
+        {
+            var j = *(int*)((long)h + 52L);
+            switch(j)
+            {
+                case 1:
+                    *(int*)((long)h + 56L) = 6;
+                    *(int*)((long)h + 60L) = 1;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 1;
+                    *(int*)((long)h + 156L) = 0;
+                    *(int*)((long)h + 184L) = 0;
+                    *(int*)((long)h + 212L) = 0;
+                    *(int*)((long)h + 240L) = 0;
+                    *(int*)((long)h + 268L) = 0;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 1;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 1;
+                    *(int*)((long)h + 188L) = 1;
+                    *(int*)((long)h + 216L) = 1;
+                    *(int*)((long)h + 244L) = 1;
+                    *(int*)((long)h + 272L) = 1;
+                    *(int*)((long)h + 300L) = 1;
+                    *(int*)((long)h + 328L) = 0;
+                    *(int*)((long)h + 356L) = 1;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 0;
+                    *(int*)((long)h + 136L) = 0;
+                    *(int*)((long)h + 164L) = 0;
+                    *(int*)((long)h + 192L) = 0;
+                    *(int*)((long)h + 220L) = 0;
+                    *(int*)((long)h + 248L) = 0;
+                    *(int*)((long)h + 276L) = 0;
+                    *(int*)((long)h + 304L) = 0;
+                    *(int*)((long)h + 332L) = 0;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 0;
+                    *(int*)((long)h + 140L) = 0;
+                    *(int*)((long)h + 168L) = 0;
+                    *(int*)((long)h + 196L) = 0;
+                    *(int*)((long)h + 224L) = 0;
+                    *(int*)((long)h + 252L) = 0;
+                    *(int*)((long)h + 280L) = 0;
+                    *(int*)((long)h + 308L) = 0;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 0;
+                    *(int*)((long)h + 144L) = 1;
+                    *(int*)((long)h + 172L) = 1;
+                    *(int*)((long)h + 200L) = 1;
+                    *(int*)((long)h + 228L) = 1;
+                    *(int*)((long)h + 256L) = 1;
+                    *(int*)((long)h + 284L) = 1;
+                    *(int*)((long)h + 312L) = 1;
+                    *(int*)((long)h + 340L) = 1;
+                    *(int*)((long)h + 368L) = 1;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 0;
+                    *(int*)((long)h + 176L) = 0;
+                    *(int*)((long)h + 204L) = 0;
+                    *(int*)((long)h + 232L) = 0;
+                    *(int*)((long)h + 260L) = 0;
+                    *(int*)((long)h + 288L) = 0;
+                    *(int*)((long)h + 316L) = 0;
+                    *(int*)((long)h + 344L) = 0;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+                    break;
+                case 2:
+                    *(int*)((long)h + 56L) = 4;
+                    *(int*)((long)h + 60L) = 2;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 0;
+                    *(int*)((long)h + 156L) = 0;
+                    *(int*)((long)h + 184L) = 0;
+                    *(int*)((long)h + 212L) = 0;
+                    *(int*)((long)h + 240L) = 0;
+                    *(int*)((long)h + 268L) = 0;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 1;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 0;
+                    *(int*)((long)h + 188L) = 0;
+                    *(int*)((long)h + 216L) = 0;
+                    *(int*)((long)h + 244L) = 0;
+                    *(int*)((long)h + 272L) = 0;
+                    *(int*)((long)h + 300L) = 0;
+                    *(int*)((long)h + 328L) = 1;
+                    *(int*)((long)h + 356L) = 0;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 1;
+                    *(int*)((long)h + 136L) = 1;
+                    *(int*)((long)h + 164L) = 1;
+                    *(int*)((long)h + 192L) = 1;
+                    *(int*)((long)h + 220L) = 1;
+                    *(int*)((long)h + 248L) = 1;
+                    *(int*)((long)h + 276L) = 1;
+                    *(int*)((long)h + 304L) = 1;
+                    *(int*)((long)h + 332L) = 1;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 0;
+                    *(int*)((long)h + 140L) = 0;
+                    *(int*)((long)h + 168L) = 0;
+                    *(int*)((long)h + 196L) = 0;
+                    *(int*)((long)h + 224L) = 1;
+                    *(int*)((long)h + 252L) = 0;
+                    *(int*)((long)h + 280L) = 0;
+                    *(int*)((long)h + 308L) = 0;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 0;
+                    *(int*)((long)h + 144L) = 0;
+                    *(int*)((long)h + 172L) = 0;
+                    *(int*)((long)h + 200L) = 0;
+                    *(int*)((long)h + 228L) = 1;
+                    *(int*)((long)h + 256L) = 3;
+                    *(int*)((long)h + 284L) = 0;
+                    *(int*)((long)h + 312L) = 0;
+                    *(int*)((long)h + 340L) = 0;
+                    *(int*)((long)h + 368L) = 0;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 0;
+                    *(int*)((long)h + 176L) = 0;
+                    *(int*)((long)h + 204L) = 0;
+                    *(int*)((long)h + 232L) = 1;
+                    *(int*)((long)h + 260L) = 1;
+                    *(int*)((long)h + 288L) = 1;
+                    *(int*)((long)h + 316L) = 1;
+                    *(int*)((long)h + 344L) = 1;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+                    break;
+                case 3:
+                    *(int*)((long)h + 56L) = 3;
+                    *(int*)((long)h + 60L) = 5;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 0;
+                    *(int*)((long)h + 156L) = 0;
+                    *(int*)((long)h + 184L) = 0;
+                    *(int*)((long)h + 212L) = 0;
+                    *(int*)((long)h + 240L) = 0;
+                    *(int*)((long)h + 268L) = 3;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 0;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 0;
+                    *(int*)((long)h + 188L) = 0;
+                    *(int*)((long)h + 216L) = 0;
+                    *(int*)((long)h + 244L) = 2;
+                    *(int*)((long)h + 272L) = 1;
+                    *(int*)((long)h + 300L) = 0;
+                    *(int*)((long)h + 328L) = 0;
+                    *(int*)((long)h + 356L) = 0;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 0;
+                    *(int*)((long)h + 136L) = 0;
+                    *(int*)((long)h + 164L) = 2;
+                    *(int*)((long)h + 192L) = 2;
+                    *(int*)((long)h + 220L) = 2;
+                    *(int*)((long)h + 248L) = 1;
+                    *(int*)((long)h + 276L) = 1;
+                    *(int*)((long)h + 304L) = 0;
+                    *(int*)((long)h + 332L) = 0;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 0;
+                    *(int*)((long)h + 140L) = 2;
+                    *(int*)((long)h + 168L) = 2;
+                    *(int*)((long)h + 196L) = 2;
+                    *(int*)((long)h + 224L) = 1;
+                    *(int*)((long)h + 252L) = 1;
+                    *(int*)((long)h + 280L) = 1;
+                    *(int*)((long)h + 308L) = 0;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 2;
+                    *(int*)((long)h + 144L) = 1;
+                    *(int*)((long)h + 172L) = 2;
+                    *(int*)((long)h + 200L) = 1;
+                    *(int*)((long)h + 228L) = 1;
+                    *(int*)((long)h + 256L) = 1;
+                    *(int*)((long)h + 284L) = 1;
+                    *(int*)((long)h + 312L) = 0;
+                    *(int*)((long)h + 340L) = 0;
+                    *(int*)((long)h + 368L) = 0;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 1;
+                    *(int*)((long)h + 176L) = 1;
+                    *(int*)((long)h + 204L) = 1;
+                    *(int*)((long)h + 232L) = 1;
+                    *(int*)((long)h + 260L) = 1;
+                    *(int*)((long)h + 288L) = 1;
+                    *(int*)((long)h + 316L) = 0;
+                    *(int*)((long)h + 344L) = 0;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+                    break;
+            }
+        }
+        else
+        {
+            i = *(int*)((long)h + 52L);
+            switch(i)
+            {
+                case 1:
+                    *(int*)((long)h + 56L) = 7;
+                    *(int*)((long)h + 60L) = 0;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 0;
+                    *(int*)((long)h + 156L) = 0;
+                    *(int*)((long)h + 184L) = 1;
+                    *(int*)((long)h + 212L) = 1;
+                    *(int*)((long)h + 240L) = 1;
+                    *(int*)((long)h + 268L) = 1;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 0;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 0;
+                    *(int*)((long)h + 188L) = 1;
+                    *(int*)((long)h + 216L) = 0;
+                    *(int*)((long)h + 244L) = 0;
+                    *(int*)((long)h + 272L) = 0;
+                    *(int*)((long)h + 300L) = 0;
+                    *(int*)((long)h + 328L) = 0;
+                    *(int*)((long)h + 356L) = 0;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 0;
+                    *(int*)((long)h + 136L) = 0;
+                    *(int*)((long)h + 164L) = 0;
+                    *(int*)((long)h + 192L) = 1;
+                    *(int*)((long)h + 220L) = 0;
+                    *(int*)((long)h + 248L) = 0;
+                    *(int*)((long)h + 276L) = 0;
+                    *(int*)((long)h + 304L) = 0;
+                    *(int*)((long)h + 332L) = 0;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 0;
+                    *(int*)((long)h + 140L) = 0;
+                    *(int*)((long)h + 168L) = 0;
+                    *(int*)((long)h + 196L) = 0;
+                    *(int*)((long)h + 224L) = 0;
+                    *(int*)((long)h + 252L) = 0;
+                    *(int*)((long)h + 280L) = 0;
+                    *(int*)((long)h + 308L) = 0;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 0;
+                    *(int*)((long)h + 144L) = 0;
+                    *(int*)((long)h + 172L) = 0;
+                    *(int*)((long)h + 200L) = 0;
+                    *(int*)((long)h + 228L) = 1;
+                    *(int*)((long)h + 256L) = 0;
+                    *(int*)((long)h + 284L) = 3;
+                    *(int*)((long)h + 312L) = 0;
+                    *(int*)((long)h + 340L) = 0;
+                    *(int*)((long)h + 368L) = 0;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 0;
+                    *(int*)((long)h + 176L) = 1;
+                    *(int*)((long)h + 204L) = 1;
+                    *(int*)((long)h + 232L) = 1;
+                    *(int*)((long)h + 260L) = 1;
+                    *(int*)((long)h + 288L) = 1;
+                    *(int*)((long)h + 316L) = 0;
+                    *(int*)((long)h + 344L) = 0;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+
+                    break;
+                case 2:
+                    *(int*)((long)h + 56L) = 4;
+                    *(int*)((long)h + 60L) = 0;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 0;
+                    *(int*)((long)h + 156L) = 1;
+                    *(int*)((long)h + 184L) = 0;
+                    *(int*)((long)h + 212L) = 0;
+                    *(int*)((long)h + 240L) = 0;
+                    *(int*)((long)h + 268L) = 0;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 0;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 0;
+                    *(int*)((long)h + 188L) = 0;
+                    *(int*)((long)h + 216L) = 0;
+                    *(int*)((long)h + 244L) = 0;
+                    *(int*)((long)h + 272L) = 0;
+                    *(int*)((long)h + 300L) = 0;
+                    *(int*)((long)h + 328L) = 0;
+                    *(int*)((long)h + 356L) = 0;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 0;
+                    *(int*)((long)h + 136L) = 0;
+                    *(int*)((long)h + 164L) = 0;
+                    *(int*)((long)h + 192L) = 0;
+                    *(int*)((long)h + 220L) = 0;
+                    *(int*)((long)h + 248L) = 0;
+                    *(int*)((long)h + 276L) = 0;
+                    *(int*)((long)h + 304L) = 0;
+                    *(int*)((long)h + 332L) = 0;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 0;
+                    *(int*)((long)h + 140L) = 0;
+                    *(int*)((long)h + 168L) = 0;
+                    *(int*)((long)h + 196L) = 0;
+                    *(int*)((long)h + 224L) = 0;
+                    *(int*)((long)h + 252L) = 0;
+                    *(int*)((long)h + 280L) = 0;
+                    *(int*)((long)h + 308L) = 0;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 0;
+                    *(int*)((long)h + 144L) = 0;
+                    *(int*)((long)h + 172L) = 0;
+                    *(int*)((long)h + 200L) = 0;
+                    *(int*)((long)h + 228L) = 0;
+                    *(int*)((long)h + 256L) = 0;
+                    *(int*)((long)h + 284L) = 0;
+                    *(int*)((long)h + 312L) = 0;
+                    *(int*)((long)h + 340L) = 0;
+                    *(int*)((long)h + 368L) = 0;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 1;
+                    *(int*)((long)h + 176L) = 1;
+                    *(int*)((long)h + 204L) = 1;
+                    *(int*)((long)h + 232L) = 1;
+                    *(int*)((long)h + 260L) = 1;
+                    *(int*)((long)h + 288L) = 1;
+                    *(int*)((long)h + 316L) = 1;
+                    *(int*)((long)h + 344L) = 1;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+                    break;
+                 case 3:
+                    *(int*)((long)h + 56L) = 7;
+                    *(int*)((long)h + 60L) = 2;
+                    *(int*)((long)h + 68L) = 0;
+                    *(int*)((long)h + 96L) = 0;
+                    *(int*)((long)h + 124L) = 0;
+                    *(int*)((long)h + 152L) = 0;
+                    *(int*)((long)h + 180L) = 0;
+                    *(int*)((long)h + 208L) = 0;
+                    *(int*)((long)h + 236L) = 0;
+                    *(int*)((long)h + 264L) = 0;
+                    *(int*)((long)h + 292L) = 0;
+                    *(int*)((long)h + 320L) = 0;
+                    *(int*)((long)h + 348L) = 0;
+                    *(int*)((long)h + 376L) = 0;
+                    *(int*)((long)h + 72L) = 0;
+                    *(int*)((long)h + 100L) = 0;
+                    *(int*)((long)h + 128L) = 0;
+                    *(int*)((long)h + 156L) = 0;
+                    *(int*)((long)h + 184L) = 0;
+                    *(int*)((long)h + 212L) = 0;
+                    *(int*)((long)h + 240L) = 0;
+                    *(int*)((long)h + 268L) = 0;
+                    *(int*)((long)h + 296L) = 0;
+                    *(int*)((long)h + 324L) = 0;
+                    *(int*)((long)h + 352L) = 0;
+                    *(int*)((long)h + 380L) = 0;
+                    *(int*)((long)h + 76L) = 0;
+                    *(int*)((long)h + 104L) = 0;
+                    *(int*)((long)h + 132L) = 0;
+                    *(int*)((long)h + 160L) = 0;
+                    *(int*)((long)h + 188L) = 0;
+                    *(int*)((long)h + 216L) = 0;
+                    *(int*)((long)h + 244L) = 0;
+                    *(int*)((long)h + 272L) = 0;
+                    *(int*)((long)h + 300L) = 0;
+                    *(int*)((long)h + 328L) = 1;
+                    *(int*)((long)h + 356L) = 0;
+                    *(int*)((long)h + 384L) = 0;
+                    *(int*)((long)h + 80L) = 0;
+                    *(int*)((long)h + 108L) = 3;
+                    *(int*)((long)h + 136L) = 0;
+                    *(int*)((long)h + 164L) = 0;
+                    *(int*)((long)h + 192L) = 0;
+                    *(int*)((long)h + 220L) = 0;
+                    *(int*)((long)h + 248L) = 0;
+                    *(int*)((long)h + 276L) = 1;
+                    *(int*)((long)h + 304L) = 1;
+                    *(int*)((long)h + 332L) = 0;
+                    *(int*)((long)h + 360L) = 0;
+                    *(int*)((long)h + 388L) = 0;
+                    *(int*)((long)h + 84L) = 0;
+                    *(int*)((long)h + 112L) = 1;
+                    *(int*)((long)h + 140L) = 1;
+                    *(int*)((long)h + 168L) = 1;
+                    *(int*)((long)h + 196L) = 1;
+                    *(int*)((long)h + 224L) = 1;
+                    *(int*)((long)h + 252L) = 0;
+                    *(int*)((long)h + 280L) = 0;
+                    *(int*)((long)h + 308L) = 1;
+                    *(int*)((long)h + 336L) = 0;
+                    *(int*)((long)h + 364L) = 0;
+                    *(int*)((long)h + 392L) = 0;
+                    *(int*)((long)h + 88L) = 0;
+                    *(int*)((long)h + 116L) = 0;
+                    *(int*)((long)h + 144L) = 0;
+                    *(int*)((long)h + 172L) = 0;
+                    *(int*)((long)h + 200L) = 0;
+                    *(int*)((long)h + 228L) = 0;
+                    *(int*)((long)h + 256L) = 0;
+                    *(int*)((long)h + 284L) = 0;
+                    *(int*)((long)h + 312L) = 0;
+                    *(int*)((long)h + 340L) = 0;
+                    *(int*)((long)h + 368L) = 0;
+                    *(int*)((long)h + 396L) = 0;
+                    *(int*)((long)h + 92L) = 0;
+                    *(int*)((long)h + 120L) = 0;
+                    *(int*)((long)h + 148L) = 0;
+                    *(int*)((long)h + 176L) = 0;
+                    *(int*)((long)h + 204L) = 0;
+                    *(int*)((long)h + 232L) = 0;
+                    *(int*)((long)h + 260L) = 0;
+                    *(int*)((long)h + 288L) = 0;
+                    *(int*)((long)h + 316L) = 0;
+                    *(int*)((long)h + 344L) = 0;
+                    *(int*)((long)h + 372L) = 0;
+                    *(int*)((long)h + 400L) = 0;
+                    break;
+            }
+        }
+    }
+
+    public static bool cx(Level* h)
+    {
+        int ypos, xpos;
+        xpos = Module.xpos;
+        ypos = Module.ypos + 1;
+        return !g_superGlitch && (g_bInput && (*(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 2));
+    }
+
+    public static void cz(Level* h, bool ready, sbyte c_ready)
+    {
+        *(bool*)((long)h + 33L) = ready;
+        *(sbyte*)((long)h + 32L) = c_ready;
+    }
+
+    public static bool db(Level* h, sbyte direction, sbyte orient)
+    {
+        bool result;
+        bool allowed;
+        int orientIndex;
+        int xpos = Module.xpos;
+        int ypos;
+        int xpos1;
+        var xpos2 = xpos;
+        int ypos1;
+        int below;
+        int orientCode;
+        var back = xpos - 1;
+        var forward = xpos + 1;
+        ypos = Module.ypos;
+        xpos1 = ypos;
+        ypos1 = ypos - 1;
+        below = ypos + 1;
+
+        if ((g_superGlitch))
+        {
+            result = true;
+        }
+        else if(direction == 114)
+        {
+            allowed = true;
+            orientCode = orient;
+            orientIndex = orientCode - 98;
+            switch(orientIndex)
+            {
+                case 0:
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 2)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.xpos > 10)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 114;
+                    }
+                    break;
+                case (18):
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) != 1)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)back * 28L + (long)ypos * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.xpos < 1)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 108;
+                    }
+                    break;
+                case (16):
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) != 1)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.ypos < 1)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 117;
+                    }
+                    break;
+                case (10): {
+                    allowed = false;
+                    break;
+                }
+            }
+            result = allowed;
+        }
+        else if(direction == 108)
+        {
+            allowed = true;
+            orientCode = orient;
+            orientIndex = orientCode - 98;
+            switch(orientIndex)
+            {
+                case 0:
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 2)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)back * 28L + (long)ypos * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.xpos < 1)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 108;
+                    }
+                    break;
+                case (10):
+                    if (*(int*)((long)h + 68L + (long)back * 28L + (long)ypos * 4L) != 1)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.ypos < 1)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 117;
+                    }
+                    break;
+                case (18):
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) != 1)
+                    {
+                        allowed = false;
+                    }
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) == 1)
+                    {
+                        allowed = false;
+                    }
+                    if (Module.xpos > 10)
+                    {
+                        allowed = false;
+                    }
+                    if (allowed)
+                    {
+                        *(sbyte*)((long)h + 32L) = 114;
+                    }
+                    break;
+                case (16): {
+                    allowed = false;
+                    break;
+                }
+            }
+            result = allowed;
+        }
+        else
+        {
+            result = true;
+        }
+
+        return result;
+    }
+    public static int dc(Level* h)
+    {
+        int result = *(int*)((long)h + 28L);
+        return result;
+    }
+
+    public static void resetVariables()
+    {
+        g_bDone = true;
+        g_bInput = true;
+    }
+
+    public static void intro_keyboard_handler(uint keystroke)
+    {
+        if (keystroke == 71)
+        {
+            g_Glitch = true;
+            LoadImages();
+        }
+        if(keystroke == 73)
+        {
+          g_Dratenia = true;
+        }
+        endphase = true;
+    }
+
+    public static bool keyboard_handler(uint keystroke)
+    {
+        bool result = false;
+        var c_mode = av;
+        switch(c_mode)
+        {
+            case 0:
+                intro_keyboard_handler(keystroke);
+                break;
+            case 1:
+                result = menu_keyboard_handler(keystroke);
+                break;
+            case 2:
+                game_keyboard_handler(keystroke);
+                break;
+        }
+        return result;
+    }
+
+    public static unsafe void* dm(CClippedSprite* h, uint i)
+    {
+        dp(h);
+        if ((i & 1u) != 0)
+        {
+            delete(h);
+        }
+
+        var result = (void*)h;
+        return result;
+    }
+
+    public static unsafe void* dn(CSoundManager* h, uint i)
+    {
+        fl(h);
+        if ((i & 1u) != 0)
+        {
+            delete(h);
+        }
+
+        var result = (void*)h;
+        return result;
+    }
+
+    public static unsafe void dp(CClippedSprite* h)
+    {
+        ca((CBaseSprite*)h);
+    }
+
+    public static void dt(CObject* h, int xdelta, int ydelta)
+    {
+        *(int*)((long)h + 12L) = *(int*)((long)h + 12L) + xdelta;
+        if (*(int*)((long)h + 12L) < *(int*)((long)h + 40L))
+        {
+            *(int*)((long)h + 12L) = *(int*)((long)h + 40L);
+        }
+        if (*(int*)((long)h + 12L) > *(int*)((long)h + 44L))
+        {
+            *(int*)((long)h + 12L) = *(int*)((long)h + 44L);
+        }
+        *(int*)((long)h + 16L) = *(int*)((long)h + 16L) + ydelta;
+        if (*(int*)((long)h + 16L) < *(int*)((long)h + 48L))
+        {
+            *(int*)((long)h + 16L) = *(int*)((long)h + 48L);
+        }
+        if (*(int*)((long)h + 16L) > *(int*)((long)h + 52L))
+        {
+            *(int*)((long)h + 16L) = *(int*)((long)h + 52L);
+        }
+    }
+
+    public static void dv(CObject* h, bool direction)
+    {
+        *(bool*)((long)h + 100L) = direction;
+        *(sbyte*)((long)h + 77L) = 1;
+    }
+
+    public static void dv(CObject* h, int frame)
+    {
+        *(int*)((long)h + 56L) = frame;
+    }
+
+    public static void dw(Button* h, int frame)
+    {
+        if (frame == 1)
+        {
+            fo(SoundManager, 1, 0);
+        }
+
+        *(int*)((long)h + 56L) = frame;
+    }
+
+    public static void dx(CObject* h, int xdelta, int ydelta)
+    {
+        *(int*)((long)h + 4L) = *(int*)((long)h + 4L) + xdelta;
+        *(int*)((long)h + 8L) = *(int*)((long)h + 8L) + ydelta;
+    }
+
+    public static void ef(SidePanel* h, int frame, sbyte direction)
+    {
+        int int100;
+
+        int100 = direction;
+
+        switch (int100 - 100)
+        {
+        case 0:
+            if (frame != 1 && frame != 5)
+                *(int*)((long)h + 8L) = *(int*)((long)h + 8L) + 5;
+            else
+                *(int*)((long)h + 8L) += 4;
+            break;
+        case 8:
+            if (frame != 1 && frame != 5)
+                *(int*)((long)h + 4L) = *(int*)((long)h + 4L) - 5;
+            else
+                *(int*)((long)h + 4L) -= 4;
+            break;
+        case 14:
+            if (frame != 1 && frame != 5)
+                *(int*)((long)h + 4L) = *(int*)((long)h + 4L) + 5;
+            else
+                *(int*)((long)h + 4L) += 4;
+            break;
+        case 17:
+            if (frame != 1 && frame != 5)
+                *(int*)((long)h + 8L) = *(int*)((long)h + 8L) - 5;
+            else
+                *(int*)((long)h + 8L) -= 4;
+            break;
+        default:
+            break;
+        }
+    }
+
+    public static void eg(SidePanel* h, int blockFrame, bool direction)
+    {
+        int int100; 
+
+        if (direction)
+        {
+            switch (blockFrame)
+            {
+            case 0:
+                dx((CObject*)h, 9, 0);
+                break;
+            case 1:
+                dx((CObject*)h, 10, 0);
+                break;
+            case 2:
+                dx((CObject*)h, 9, 0);
+                break;
+            case 3:
+                dx((CObject*)h, 10, 0);
+                break;
+            }
+        }
+        else
+        {
+            switch (blockFrame)
+            {
+            case 0:
+                dx((CObject*)h, -9, 0);
+                break;
+            case 1:
+                dx((CObject*)h, -10, 0);
+                break;
+            case 2:
+                dx((CObject*)h, -9, 0);
+                break;
+            case 3:
+                dx((CObject*)h, -10, 0);
+                break;
+            }
+        }
+        switch (blockFrame)
+        {
+        case 0:
+            int100 = *(sbyte*)((long)h + 104L);
+            switch (int100 - 98)
+            {
+            case 0:
+                if (direction)
+                {
+                    dx((CObject*)h, -1, -2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 1, -2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 10:
+                if (direction)
+                {
+                    dx((CObject*)h, 7, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 7, 6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 16:
+                if (direction)
+                {
+                    dx((CObject*)h, -7, 6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -6, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 18:
+                if (direction)
+                {
+                    dx((CObject*)h, 1, 12);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -1, 12);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            }
+            break;
+        case 1:
+            int100 = *(sbyte*)((long)h + 104L);
+            switch (int100 - 98)
+            {
+            case 0:
+                if (direction)
+                {
+                    dx((CObject*)h, -7, -6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 3, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 10:
+                if (direction)
+                {
+                    dx((CObject*)h, 1, -12);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 5, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 16:
+                if (direction)
+                {
+                    dx((CObject*)h, -1, 2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -5, -2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 18:
+                if (direction)
+                {
+                    dx((CObject*)h, 6, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -3, 6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            }
+            break;
+        case 2:
+            int100 = *(sbyte*)((long)h + 104L);
+            switch (int100 - 98)
+            {
+            case 0:
+                if (direction)
+                {
+                    dx((CObject*)h, -5, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 5, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 10:
+                if (direction)
+                {
+                    dx((CObject*)h, 3, -6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 3, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 16:
+                if (direction)
+                {
+                    dx((CObject*)h, -3, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -4, -6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 18:
+                if (direction)
+                {
+                    dx((CObject*)h, 5, 2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -5, 2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            }
+            break;
+        case 3:
+            int100 = *(sbyte*)((long)h + 104L);
+            switch (int100 - 98)
+            {
+            case 0:
+                if (direction)
+                {
+                    dx((CObject*)h, -3, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 7, -6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 10:
+                if (direction)
+                {
+                    dx((CObject*)h, 5, -2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, 1, 2);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            case 16:
+                if (direction)
+                {
+                    dx((CObject*)h, -5, 4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -1, -12);
+                    *(int*)((long)h + 56L) = 15;
+                }
+                break;
+            case 18:
+                if (direction)
+                {
+                    dx((CObject*)h, 4, 6);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
+                }
+                else
+                {
+                    dx((CObject*)h, -7, -4);
+                    *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
+                }
+                break;
+            }
+            break;
+        }
+    }
+
+    public static void em(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h))
+        {
+            *(int*)((long)h + 44L) = index;
+        }
+    }
+
+    public static void en(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h + 8L))
+        {
+            *(int*)((long)h + 48L) = index;
+        }
+    }
+
+    public static void eo(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h + 8L))
+        {
+            *(int*)((long)h + 52L) = index;
+        }
+    }
+
+    public static void ep(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h))
+        {
+            *(int*)((long)h + 56L) = index;
+        }
+    }
+
+    public static void eq(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h + 4L))
+        {
+            *(int*)((long)h + 60L) = index;
+        }
+    }
+
+    public static void er(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h + 4L))
+        {
+            *(int*)((long)h + 64L) = index;
+        }
+    }
+
+    public static void es(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h + 4L))
+        {
+            *(int*)((long)h + 68L) = index;
+        }
+    }
+
+    public static void et(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h))
+        {
+            *(int*)((long)h + 76L) = index;
+        }
+    }
+
+    public static void eu(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h))
+        {
+            *(int*)((long)h + 80L) = index;
+        }
+    }
+
+    public static void ev(CObjectManager* h, int index)
+    {
+        if (index >= 0 && index < *(int*)((long)h))
+        {
+            *(int*)((long)h + 84L) = index;
+        }
+    }
+
+    public static int ex(CObjectManager* h, int x1, int y1, int x2, int y2)
+    {
+        int result;
+
+        int absX, absY;
+        absX = abs(x1 - x2);
+        absY = abs(y1 - y2);
+        if (absX > 684)
+        {
+            absX -= 1368;
+        }
+
+        result = (int)sqrt((double)absX * absX + (double)absY * absY);
+        return result;
+    }
+
+    public static bool ff(CObjectManager* h)
+    {
+        bool result = false;
+        return result;
+    }
+
+    [SpecialName]
+    public static CRandom* fg(CRandom* h)
+    {
+        fh(h);
+        return h;
+    }
+
+    public static void fh(CRandom* h)
+    {
+        srand(timeGetTime());
+        *(int*)h = 0;
+    }
+
+    public static int fi(CRandom* h, int i, int j)
+    {
+        int result;
+
+        *(int*)h = *(int*)h + 1;
+        if (*(int*)h > 1000)
+        {
+            fh(h);
+        }
+        int k;
+        if (j < 32767)
+        {
+            k = rand();
+        }
+        else
+        {
+            k = rand() << 15 | rand();
+        }
+        result = k % (j - i + 1) + i;
+
+        return result;
+    }
+
+    public static void fp(CSoundManager* h)
+    {
+        int i;
+
+        if (*(int*)((long)h + 520L) == 0)
+        {
+            return;
+        }
+
+        for (i = 0; i < *(int*)h; i++)
+        {
+            fp(h, i);
+        }
+    }
+
+    public static void fv(CTimer* h)
+    {
+        *(int*)((long)h + 4L) = (int)timeGetTime();
+    }
+
+    public static int fw(CTimer* h)
+    {
+        int result = (int)timeGetTime() - *(int*)((long)h + 4L);
+        return result;
+    }
+
+    [SpecialName]
+    public static CViewPoint* fy(CViewPoint* h)
+    {
+        *(int*)((long)h + 8L) = 0;
+        *(int*)h = 0;
+        *(int*)((long)h + 4L) = 0;
+        return h;
+    }
+
+    public static void fz(CViewPoint* h, int x)
+    {
+        if (*(int*)((long)h + 8L) < x)
+        {
+            if (*(int*)((long)h + 8L) < x - 100)
+            {
+                *(int*)((long)h + 8L) = *(int*)((long)h + 8L) + 4;
+                *(int*)h = *(int*)h + 2;
+                return;
+            }
+            *(int*)((long)h + 8L) = *(int*)((long)h + 8L) + 2;
+            *(int*)h = *(int*)h + 1;
+            return;
+        }
+        if (*(int*)((long)h + 8L) > x)
+        {
+            if (*(int*)((long)h + 8L) > x + 100)
+            {
+                *(int*)((long)h + 8L) = *(int*)((long)h + 8L) - 4;
+                *(int*)h = *(int*)h - 2;
+                return;
+            }
+            *(int*)((long)h + 8L) = *(int*)((long)h + 8L) - 2;
+            *(int*)h = *(int*)h - 1;
+        }
+    }
+
+    public static int ga(CViewPoint* h, int x)
+    {
+        int result;
+
+        result = x - *(int*)((long)h + 8L);
+        if (result > 684)
+        {
+            result = result - 1368;
+        }
+        if (result < -684)
+        {
+            result += 1368;
+        }
+        result += 320;
+        return result;
+    }
+
+    public static void gb(CViewPoint* h, int* x)
+    {
+        while (*x < 0)
+        {
+            *x = *x + 1368;
+        }
+        while (*x >= 1368)
+        {
+            *x = *x - 1368;
+        }
+    }
+}
