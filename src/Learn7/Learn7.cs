@@ -5,167 +5,152 @@ using System.Security;
 internal unsafe partial class Module
 {
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void delete(void* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void delete(void* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* @new(uint p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* @new(uint p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int CloseHandle(void* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int CloseHandle(void* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int ReadFile(void* p0, void* p1, uint p2, [Out] uint* p3, [Out] _OVERLAPPED* p4);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int ReadFile(void* p0, void* p1, uint p2, [Out] uint* p3, [Out] _OVERLAPPED* p4);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* CreateFileA(sbyte* p0, uint p1, uint p2, [Out] _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* CreateFileA(sbyte* p0, uint p1, uint p2, [Out] _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* memcpy(void* p0, void* p1, uint p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* memcpy(void* p0, void* p1, uint p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* memset(void* p0, int p1, uint p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* memset(void* p0, int p1, uint p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DeleteObject(void* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DeleteObject(void* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DeleteDC(HDC__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DeleteDC(HDC__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int SetStretchBltMode(HDC__* p0, int p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int SetStretchBltMode(HDC__* p0, int p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* SelectObject(HDC__* p0, void* p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* SelectObject(HDC__* p0, void* p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int GetMapMode(HDC__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int GetMapMode(HDC__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int SetMapMode(HDC__* p0, int p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int SetMapMode(HDC__* p0, int p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HDC__* CreateCompatibleDC(HDC__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HDC__* CreateCompatibleDC(HDC__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int GetObjectA(void* p0, int p1, void* p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int GetObjectA(void* p0, int p1, void* p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, int p3, int p4, uint p5);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, int p3, int p4, uint p5);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint SetPixel(HDC__* p0, int p1, int p2, uint p3);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint SetPixel(HDC__* p0, int p1, int p2, uint p3);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint GetPixel(HDC__* p0, int p1, int p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint GetPixel(HDC__* p0, int p1, int p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DirectDrawCreate(_GUID* p0, [Out] [Optional] IDirectDraw** p1, [Optional] IUnknown* p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DirectDrawCreate(_GUID* p0, [Out] [Optional] IDirectDraw** p1, [Optional] IUnknown* p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int GetSystemMetrics(int p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int GetSystemMetrics(int p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern ushort RegisterClassA(tagWNDCLASSA* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial ushort RegisterClassA(tagWNDCLASSA* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void Sleep(uint p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void Sleep(uint p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void PostQuitMessage(int p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void PostQuitMessage(int p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int ShowCursor(int p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int ShowCursor(int p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DestroyWindow(HWND__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DestroyWindow(HWND__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int WaitMessage();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int WaitMessage();
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DispatchMessageA(tagMSG* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DispatchMessageA(tagMSG* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int TranslateMessage(tagMSG* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int TranslateMessage(tagMSG* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HWND__* SetFocus(HWND__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HWND__* SetFocus(HWND__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int UpdateWindow(HWND__* p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int UpdateWindow(HWND__* p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int ShowWindow(HWND__* p0, int p1);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int ShowWindow(HWND__* p0, int p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void gd();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int abs(int p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void ge();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial double sqrt(double p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void gf();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint timeGetTime();
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void gg();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial void srand(uint p0);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int abs(int p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int rand();
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern double sqrt(double p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int DirectSoundCreate(_GUID* p0, [Out] [Optional] IDirectSound** p1, [Optional] IUnknown* p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint timeGetTime();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint mmioAscend(HMMIO__* p0, [Out] _MMCKINFO* p1, uint p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern void srand(uint p0);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial int mmioRead(HMMIO__* p0, sbyte* p1, int p2);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int rand();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint mmioClose(HMMIO__* p0, uint p1);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int DirectSoundCreate(_GUID* p0, [Out] [Optional] IDirectSound** p1, [Optional] IUnknown* p2);
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial uint mmioDescend(HMMIO__* p0, [Out] [Optional] _MMCKINFO* p1, [In] _MMCKINFO* p2, uint p3);
     [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint mmioAscend(HMMIO__* p0, [Out] _MMCKINFO* p1, uint p2);
-    [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern int mmioRead(HMMIO__* p0, sbyte* p1, int p2);
-    [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint mmioClose(HMMIO__* p0, uint p1);
-    [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint mmioDescend(HMMIO__* p0, [Out] [Optional] _MMCKINFO* p1, [In] _MMCKINFO* p2, uint p3);
-    [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern HMMIO__* mmioOpenA(sbyte* p0, [Out] _MMIOINFO* p1, uint p2);
-    [SuppressUnmanagedCodeSecurity]
-    [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
-    public static extern uint _WinMainCRTStartup();
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    public static partial HMMIO__* mmioOpenA(sbyte* p0, [Out] _MMIOINFO* p1, uint p2);
 
     [SpecialName]
     public static CBmpFileReader* bp(CBmpFileReader* h)
