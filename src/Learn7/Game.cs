@@ -94,6 +94,7 @@ internal unsafe partial class Module
 
     public static void cc(CBaseSprite* h, int frame, int x, int y, IDirectDrawSurface* destination)
     {
+        frame = (frame % cg(h) + cg(h)) % cg(h);
         destination->lpVtbl->BltFast(destination, (uint)x, (uint)y, (*(IDirectDrawSurface***)h)[frame], null, 17);
     }
 
@@ -489,6 +490,63 @@ internal unsafe partial class Module
 
     public static void ProcessFrame()
     {
+        if (av == 2 && fw(Timer) >= 40)
+        {
+            fv(Timer);
+            var move = *(sbyte*)((long)CurrentLevel + 32L);
+            var roll = move == 114 || move == 108;
+            if (!g_bDone)
+            {
+                if (roll)
+                {
+                    eg(Player, blockFrame, *(bool*)((long)Player + 100L));
+                }
+                else
+                {
+                    ef(Player, blockFrame, move);
+                }
+
+                blockFrame++;
+                if (blockFrame == (roll ? 4 : 8))
+                {
+                    xpos += move == 114 ? 1 : move == 108 ? -1 : 0;
+                    ypos += move == 100 ? 1 : move == 117 ? -1 : 0;
+                    *(int*)((long)Player + 56L) = *(int*)((long)Player + 56L) & 15;
+                    *(int*)((long)Player + 4L) = 92 + 38 * xpos;
+                    *(int*)((long)Player + 8L) = 107 + 38 * ypos;
+                    cz(CurrentLevel, false, move);
+                    resetVariables();
+                    if (xpos < 0 || xpos > 11 || ypos > 6 || *(int*)((long)CurrentLevel + 68L + (long)xpos * 28L + (long)ypos * 4L) == 3)
+                    {
+                        if (*(int*)((long)CurrentLevel + 52L) < *(int*)((long)CurrentLevel + 48L))
+                        {
+                            StartLevel(*(int*)((long)CurrentLevel + 52L) + 1);
+                        }
+                        else
+                        {
+                            endphase = true;
+                        }
+                    }
+                }
+            }
+            else if (*(bool*)((long)CurrentLevel + 33L) || cx(CurrentLevel))
+            {
+                if (*(bool*)((long)CurrentLevel + 33L))
+                {
+                    fo(SoundManager, 0, 0);
+                }
+                else
+                {
+                    cz(CurrentLevel, true, 100);
+                }
+
+                g_bDone = false;
+                g_bInput = false;
+                blockFrame = 0;
+                dv((CObject*)Player, *(sbyte*)((long)CurrentLevel + 32L) == 114);
+            }
+        }
+
         if (endphase)
         {
             fp(SoundManager);
@@ -558,6 +616,33 @@ internal unsafe partial class Module
         if (keystroke == 27)
         {
             endphase = true;
+        }
+
+        if ((keystroke == 39 || keystroke == 37) && g_bInput)
+        {
+            var key = (sbyte)(keystroke == 39 ? 114 : 108);
+            var ahead = keystroke == 39 ? xpos + 1 : xpos - 1;
+            var orientation = cl(Player);
+            cz(CurrentLevel, true, key);
+            if (db(CurrentLevel, key, orientation))
+            {
+                g_bInput = false;
+                return;
+            }
+
+            cz(CurrentLevel, false, key);
+            if (orientation == 98 && *(int*)((long)CurrentLevel + 68L + (long)ahead * 28L + (long)ypos * 4L) == 1)
+            {
+                *(sbyte*)((long)Player + 104L) = key;
+            }
+            else if (orientation == key && *(int*)((long)CurrentLevel + 68L + (long)xpos * 28L + (long)(ypos - 1) * 4L) == 1)
+            {
+                *(sbyte*)((long)Player + 104L) = 116;
+            }
+            else if (orientation != 98)
+            {
+                *(sbyte*)((long)Player + 104L) = 98;
+            }
         }
     }
 }
