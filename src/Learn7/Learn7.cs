@@ -155,7 +155,7 @@ internal unsafe partial class Module
     [SpecialName]
     public static CBmpFileReader* bp(CBmpFileReader* h)
     {
-        *(int*)((long)h + 1080L) = 0;
+        *(void**)((long)h + 1080L) = null;
         return h;
     }
 
