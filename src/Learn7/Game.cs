@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 internal unsafe partial class Module
 {
-    public static int av;
+    public static int phase;
     public static bool endphase;
     public static bool g_bDone;
     public static bool g_bInput;
@@ -26,17 +26,17 @@ internal unsafe partial class Module
     public static int menuItem;
     public static int blockFrame;
 
-    public static bool bx(CBmpFileReader2* h, sbyte* filename)
+    public static bool Load(CBmpFileReader2* h, sbyte* filename)
     {
         *(void**)h = LoadImageA(null, filename, 0, 0, 0, 16);
         return *(void**)h != null;
     }
 
-    public static int bw(CBmpFileReader2* i, IDirectDrawSurface* surface, int w, int h, int srcW, int srcH, int x, int y)
+    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int w, int h, int srcW, int srcH, int x, int y)
     {
         HDC__* hdc;
         var hdcImage = CreateCompatibleDC(null);
-        SelectObject(hdcImage, *(void**)i);
+        SelectObject(hdcImage, *(void**)image);
         if (surface->lpVtbl->GetDC(surface, &hdc) != 0)
         {
             DeleteDC(hdcImage);
@@ -50,7 +50,7 @@ internal unsafe partial class Module
     }
 
     [SpecialName]
-    public static CBaseSprite* bz(CBaseSprite* h, int frames, int width, int height)
+    public static CBaseSprite* Construct(CBaseSprite* h, int frames, int width, int height)
     {
         _DDSURFACEDESC ddsd;
         _DDCOLORKEY ddck;
@@ -76,7 +76,7 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void ca(CBaseSprite* h)
+    public static void Destruct(CBaseSprite* h)
     {
         var surfaces = *(IDirectDrawSurface***)h;
         for (var i = 0; i < *(int*)((long)h + 8L); i++)
@@ -87,19 +87,19 @@ internal unsafe partial class Module
         delete(surfaces);
     }
 
-    public static bool cb(CBaseSprite* h, int frame, CBmpFileReader2* image, int x, int y)
+    public static bool Load(CBaseSprite* h, int frame, CBmpFileReader2* image, int x, int y)
     {
-        return bw(image, (*(IDirectDrawSurface***)h)[frame], ci(h), ch(h), x, y) != 0;
+        return Draw(image, (*(IDirectDrawSurface***)h)[frame], Width(h), Height(h), x, y) != 0;
     }
 
-    public static void cc(CBaseSprite* h, int frame, int x, int y, IDirectDrawSurface* destination)
+    public static void Draw(CBaseSprite* h, int frame, int x, int y, IDirectDrawSurface* destination)
     {
-        frame = (frame % cg(h) + cg(h)) % cg(h);
+        frame = (frame % FrameCount(h) + FrameCount(h)) % FrameCount(h);
         destination->lpVtbl->BltFast(destination, (uint)x, (uint)y, (*(IDirectDrawSurface***)h)[frame], null, 17);
     }
 
     [SpecialName]
-    public static CObject* ds(CObject* h, int x, int y, CClippedSprite* sprite)
+    public static CObject* Construct(CObject* h, int x, int y, CClippedSprite* sprite)
     {
         memset(h, 0, 104);
         *(int*)((long)h + 4L) = x;
@@ -108,13 +108,13 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void dy(CObject* h, IDirectDrawSurface* destination)
+    public static void Draw(CObject* h, IDirectDrawSurface* destination)
     {
-        cc((CBaseSprite*)*(CClippedSprite**)((long)h + 24L), *(int*)((long)h + 56L), *(int*)((long)h + 4L), *(int*)((long)h + 8L), destination);
+        Draw((CBaseSprite*)*(CClippedSprite**)((long)h + 24L), *(int*)((long)h + 56L), *(int*)((long)h + 4L), *(int*)((long)h + 8L), destination);
     }
 
     [SpecialName]
-    public static CSoundManager* fk(CSoundManager* h, HWND__* hwnd)
+    public static CSoundManager* Construct(CSoundManager* h, HWND__* hwnd)
     {
         var directSound = (IDirectSound**)((long)h + 8L);
         *(int*)h = 0;
@@ -123,7 +123,7 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void fl(CSoundManager* h)
+    public static void Destruct(CSoundManager* h)
     {
         for (var i = 0; i < *(int*)h; i++)
         {
@@ -138,7 +138,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static bool fm(CSoundManager* h, sbyte* filename)
+    public static bool Load(CSoundManager* h, sbyte* filename)
     {
         _MMCKINFO parent, child;
         tWAVEFORMATEX format;
@@ -193,7 +193,7 @@ internal unsafe partial class Module
         return true;
     }
 
-    public static void fo(CSoundManager* h, int index, int looping)
+    public static void Play(CSoundManager* h, int index, int looping)
     {
         if (*(int*)((long)h + 520L) == 0 || index < 0 || index >= *(int*)h)
         {
@@ -205,7 +205,7 @@ internal unsafe partial class Module
         buffer->lpVtbl->Play(buffer, 0, 0, looping != 0 ? 1u : 0u);
     }
 
-    public static void fp(CSoundManager* h, int index)
+    public static void Stop(CSoundManager* h, int index)
     {
         if (*(int*)((long)h + 520L) == 0 || index < 0 || index >= *(int*)h)
         {
@@ -237,11 +237,11 @@ internal unsafe partial class Module
         SetFocus(hwnd);
         ShowCursor(0);
         Timer = (CTimer*)@new(8);
-        CurrentLevel = cm((Level*)@new(488));
-        Player = (SidePanel*)ds((CObject*)@new(112), 0, 0, null);
+        CurrentLevel = Construct((Level*)@new(488));
+        Player = (SidePanel*)Construct((CObject*)@new(112), 0, 0, null);
         for (var b = 0; b < 3; b++)
         {
-            Buttons[b] = (Button*)ds((CObject*)@new(104), 220, 160 + 60 * b, null);
+            Buttons[b] = (Button*)Construct((CObject*)@new(104), 220, 160 + 60 * b, null);
         }
 
         if (!InitDirectDraw(hwnd) || !LoadImages())
@@ -250,10 +250,10 @@ internal unsafe partial class Module
             return 0;
         }
 
-        SoundManager = fk((CSoundManager*)@new(528), hwnd);
+        SoundManager = Construct((CSoundManager*)@new(528), hwnd);
         LoadSounds();
-        fv(Timer);
-        av = 0;
+        Start(Timer);
+        phase = 0;
         endphase = false;
         while (true)
         {
@@ -309,7 +309,7 @@ internal unsafe partial class Module
                 {
                     if (g_pSprite[i] != null)
                     {
-                        dm(g_pSprite[i], 1);
+                        Destroy(g_pSprite[i], 1);
                         g_pSprite[i] = null;
                     }
                 }
@@ -328,7 +328,7 @@ internal unsafe partial class Module
 
                 if (SoundManager != null)
                 {
-                    dn(SoundManager, 1);
+                    Destroy(SoundManager, 1);
                     SoundManager = null;
                 }
 
@@ -389,53 +389,53 @@ internal unsafe partial class Module
         {
             if (g_pSprite[i] != null)
             {
-                dm(g_pSprite[i], 1);
+                Destroy(g_pSprite[i], 1);
                 g_pSprite[i] = null;
             }
         }
 
         fixed (byte* sprites = "images\\sprites.bmp"u8, glitch = "images\\glitch.bmp"u8, intro = "images\\intro.bmp"u8)
         {
-            bu(&image);
-            if (!bx(&image, (sbyte*)(g_Glitch ? glitch : sprites)))
+            Construct(&image);
+            if (!Load(&image, (sbyte*)(g_Glitch ? glitch : sprites)))
             {
                 return false;
             }
 
-            g_pSprite[0] = (CClippedSprite*)bz((CBaseSprite*)@new(24), 16, 38, 38);
+            g_pSprite[0] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 16, 38, 38);
             for (var i = 0; i < 16; i++)
             {
-                cb((CBaseSprite*)g_pSprite[0], i, &image, 38 * i, 0);
+                Load((CBaseSprite*)g_pSprite[0], i, &image, 38 * i, 0);
             }
 
-            g_pSprite[1] = (CClippedSprite*)bz((CBaseSprite*)@new(24), 3, 38, 38);
+            g_pSprite[1] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 3, 38, 38);
             for (var i = 0; i < 3; i++)
             {
-                cb((CBaseSprite*)g_pSprite[1], i, &image, 38 * i, 38);
+                Load((CBaseSprite*)g_pSprite[1], i, &image, 38 * i, 38);
             }
 
             for (var b = 0; b < 3; b++)
             {
-                g_pSprite[2 + b] = (CClippedSprite*)bz((CBaseSprite*)@new(24), 2, 200, 40);
+                g_pSprite[2 + b] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 2, 200, 40);
                 for (var f = 0; f < 2; f++)
                 {
-                    cb((CBaseSprite*)g_pSprite[2 + b], f, &image, 200 * f, 76 + 40 * b);
+                    Load((CBaseSprite*)g_pSprite[2 + b], f, &image, 200 * f, 76 + 40 * b);
                 }
 
                 *(CClippedSprite**)((long)Buttons[b] + 24L) = g_pSprite[2 + b];
             }
 
             *(CClippedSprite**)((long)Player + 24L) = g_pSprite[0];
-            bv(&image);
-            bu(&image);
-            if (!bx(&image, (sbyte*)intro))
+            Destruct(&image);
+            Construct(&image);
+            if (!Load(&image, (sbyte*)intro))
             {
                 return false;
             }
 
-            g_pSprite[5] = (CClippedSprite*)bz((CBaseSprite*)@new(24), 1, 640, 480);
-            cb((CBaseSprite*)g_pSprite[5], 0, &image, 0, 0);
-            bv(&image);
+            g_pSprite[5] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 1, 640, 480);
+            Load((CBaseSprite*)g_pSprite[5], 0, &image, 0, 0);
+            Destruct(&image);
         }
 
         return true;
@@ -445,8 +445,8 @@ internal unsafe partial class Module
     {
         fixed (byte* roll = "sounds\\roll.wav"u8, button = "sounds\\button.wav"u8)
         {
-            fm(SoundManager, (sbyte*)roll);
-            fm(SoundManager, (sbyte*)button);
+            Load(SoundManager, (sbyte*)roll);
+            Load(SoundManager, (sbyte*)button);
         }
     }
 
@@ -457,15 +457,15 @@ internal unsafe partial class Module
         memset(&fx, 0, (uint)sizeof(_DDBLTFX));
         fx.dwSize = (uint)sizeof(_DDBLTFX);
         lpSecondary->lpVtbl->Blt(lpSecondary, null, null, null, 16778240, &fx);
-        switch (av)
+        switch (phase)
         {
             case 0:
-                cc((CBaseSprite*)g_pSprite[5], 0, 0, 0, lpSecondary);
+                Draw((CBaseSprite*)g_pSprite[5], 0, 0, 0, lpSecondary);
                 break;
             case 1:
                 for (var b = 0; b < 3; b++)
                 {
-                    dy((CObject*)Buttons[b], lpSecondary);
+                    Draw((CObject*)Buttons[b], lpSecondary);
                 }
                 break;
             case 2:
@@ -476,12 +476,12 @@ internal unsafe partial class Module
                         var cell = *(int*)((long)CurrentLevel + 68L + (long)x * 28L + (long)y * 4L);
                         if (cell >= 1 && cell <= 3)
                         {
-                            cc((CBaseSprite*)g_pSprite[1], cell - 1, 92 + 38 * x, 107 + 38 * y, lpSecondary);
+                            Draw((CBaseSprite*)g_pSprite[1], cell - 1, 92 + 38 * x, 107 + 38 * y, lpSecondary);
                         }
                     }
                 }
 
-                dy((CObject*)Player, lpSecondary);
+                Draw((CObject*)Player, lpSecondary);
                 break;
         }
 
@@ -490,20 +490,20 @@ internal unsafe partial class Module
 
     public static void ProcessFrame()
     {
-        if (av == 2 && fw(Timer) >= 40)
+        if (phase == 2 && Elapsed(Timer) >= 40)
         {
-            fv(Timer);
+            Start(Timer);
             var move = *(sbyte*)((long)CurrentLevel + 32L);
             var roll = move == 114 || move == 108;
             if (!g_bDone)
             {
                 if (roll)
                 {
-                    eg(Player, blockFrame, *(bool*)((long)Player + 100L));
+                    RollStep(Player, blockFrame, *(bool*)((long)Player + 100L));
                 }
                 else
                 {
-                    ef(Player, blockFrame, move);
+                    SlideStep(Player, blockFrame, move);
                 }
 
                 blockFrame++;
@@ -514,7 +514,7 @@ internal unsafe partial class Module
                     *(int*)((long)Player + 56L) = *(int*)((long)Player + 56L) & 15;
                     *(int*)((long)Player + 4L) = 92 + 38 * xpos;
                     *(int*)((long)Player + 8L) = 107 + 38 * ypos;
-                    cz(CurrentLevel, false, move);
+                    SetMove(CurrentLevel, false, move);
                     resetVariables();
                     if (xpos < 0 || xpos > 11 || ypos > 6 || *(int*)((long)CurrentLevel + 68L + (long)xpos * 28L + (long)ypos * 4L) == 3)
                     {
@@ -529,34 +529,34 @@ internal unsafe partial class Module
                     }
                 }
             }
-            else if (*(bool*)((long)CurrentLevel + 33L) || cx(CurrentLevel))
+            else if (*(bool*)((long)CurrentLevel + 33L) || ShouldFall(CurrentLevel))
             {
                 if (*(bool*)((long)CurrentLevel + 33L))
                 {
-                    fo(SoundManager, 0, 0);
+                    Play(SoundManager, 0, 0);
                 }
                 else
                 {
-                    cz(CurrentLevel, true, 100);
+                    SetMove(CurrentLevel, true, 100);
                 }
 
                 g_bDone = false;
                 g_bInput = false;
                 blockFrame = 0;
-                dv((CObject*)Player, *(sbyte*)((long)CurrentLevel + 32L) == 114);
+                SetDirection((CObject*)Player, *(sbyte*)((long)CurrentLevel + 32L) == 114);
             }
         }
 
         if (endphase)
         {
-            fp(SoundManager);
+            Stop(SoundManager);
             endphase = false;
-            av = av == 1 ? 2 : 1;
-            if (av == 1)
+            phase = phase == 1 ? 2 : 1;
+            if (phase == 1)
             {
                 for (var b = 0; b < 3; b++)
                 {
-                    dv((CObject*)Buttons[b], b == menuItem ? 1 : 0);
+                    SetFrame((CObject*)Buttons[b], b == menuItem ? 1 : 0);
                 }
             }
             else
@@ -571,12 +571,12 @@ internal unsafe partial class Module
 
     public static void StartLevel(int number)
     {
-        co(CurrentLevel, number, levelSet);
+        SetLevel(CurrentLevel, number, levelSet);
         xpos = *(int*)((long)CurrentLevel + 56L);
         ypos = *(int*)((long)CurrentLevel + 60L);
         *(int*)((long)Player + 4L) = 92 + 38 * xpos;
         *(int*)((long)Player + 8L) = 107 + 38 * ypos;
-        dv((CObject*)Player, 0);
+        SetFrame((CObject*)Player, 0);
         *(sbyte*)((long)Player + 104L) = 98;
         resetVariables();
     }
@@ -590,9 +590,9 @@ internal unsafe partial class Module
                 var item = keystroke == 38 ? menuItem - 1 : menuItem + 1;
                 if (item >= 0 && item < 3)
                 {
-                    dw(Buttons[menuItem], 0);
+                    SetFrame(Buttons[menuItem], 0);
                     menuItem = item;
-                    dw(Buttons[menuItem], 1);
+                    SetFrame(Buttons[menuItem], 1);
                 }
                 break;
             case 13:
@@ -622,15 +622,15 @@ internal unsafe partial class Module
         {
             var key = (sbyte)(keystroke == 39 ? 114 : 108);
             var ahead = keystroke == 39 ? xpos + 1 : xpos - 1;
-            var orientation = cl(Player);
-            cz(CurrentLevel, true, key);
-            if (db(CurrentLevel, key, orientation))
+            var orientation = Orientation(Player);
+            SetMove(CurrentLevel, true, key);
+            if (CheckMove(CurrentLevel, key, orientation))
             {
                 g_bInput = false;
                 return;
             }
 
-            cz(CurrentLevel, false, key);
+            SetMove(CurrentLevel, false, key);
             if (orientation == 98 && *(int*)((long)CurrentLevel + 68L + (long)ahead * 28L + (long)ypos * 4L) == 1)
             {
                 *(sbyte*)((long)Player + 104L) = key;

@@ -153,19 +153,19 @@ internal unsafe partial class Module
     public static partial HMMIO__* mmioOpenA(sbyte* p0, [Out] _MMIOINFO* p1, uint p2);
 
     [SpecialName]
-    public static CBmpFileReader* bp(CBmpFileReader* h)
+    public static CBmpFileReader* Construct(CBmpFileReader* h)
     {
         *(void**)((long)h + 1080L) = null;
         return h;
     }
 
-    public static void bq(CBmpFileReader* h)
+    public static void Destruct(CBmpFileReader* h)
     {
         delete(*(void**)((long)h + 1080L));
     }
 
     [SpecialName]
-    public static CBmpFileReader2* bu(CBmpFileReader2* h)
+    public static CBmpFileReader2* Construct(CBmpFileReader2* h)
     {
         *(void**)h = null;
         *(void**)((long)h + 8L) = null;
@@ -173,7 +173,7 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void bv(CBmpFileReader2* h)
+    public static void Destruct(CBmpFileReader2* h)
     {
         if (*(void**)h != null)
         {
@@ -181,44 +181,44 @@ internal unsafe partial class Module
         }
     }
 
-    public static int bw(CBmpFileReader2* h, IDirectDrawSurface* surface)
+    public static int Draw(CBmpFileReader2* h, IDirectDrawSurface* surface)
     {
         int result = 0;
         return result;
     }
 
-    public static int bw(CBmpFileReader2* i, IDirectDrawSurface* surface, int w, int h, int x, int y)
+    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int w, int h, int x, int y)
     {
-        int result = bw(i, surface, w, h, w, h, x, y);
+        int result = Draw(image, surface, w, h, w, h, x, y);
         return result;
     }
 
-    public static int cg(CBaseSprite* h)
+    public static int FrameCount(CBaseSprite* h)
     {
         int result = *(int*)((long)h + 8L);
         return result;
     }
 
-    public static int ch(CBaseSprite* h)
+    public static int Height(CBaseSprite* h)
     {
         int result = *(int*)((long)h + 16L);
         return result;
     }
 
-    public static int ci(CBaseSprite* h)
+    public static int Width(CBaseSprite* h)
     {
         int result = *(int*)((long)h + 12L);
         return result;
     }
 
-    public static sbyte cl(SidePanel* h)
+    public static sbyte Orientation(SidePanel* h)
     {
         sbyte result = *(sbyte*)((long)h + 104L);
         return result;
     }
 
     [SpecialName]
-    public static Level* cm(Level* h)
+    public static Level* Construct(Level* h)
     {
         *(int*)((long)h + 52L) = 1;
         *(int*)((long)h + 44L) = 0;
@@ -251,7 +251,7 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void cn(Level* h)
+    public static void Clear(Level* h)
     {
         *(int*)h = 0;
         *(int*)((long)h + 4L) = 0;
@@ -280,12 +280,12 @@ internal unsafe partial class Module
         }
     }
 
-    public static void co(Level* h, int level, int levelSet)
+    public static void SetLevel(Level* h, int level, int levelSet)
     {
-        cn(h);
+        Clear(h);
         *(int*)((long)h + 52L) = level;
         *(int*)((long)h + 44L) = levelSet;
-        cp(h);
+        LoadGrid(h);
         if (*(int*)((long)h + 44L) == 1)
         {
             *(int*)((long)h + 48L) = 3;
@@ -296,7 +296,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static void cp(Level* h)
+    public static void LoadGrid(Level* h)
     {
         int i;
 
@@ -845,7 +845,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static bool cx(Level* h)
+    public static bool ShouldFall(Level* h)
     {
         int ypos, xpos;
         xpos = Module.xpos;
@@ -853,13 +853,13 @@ internal unsafe partial class Module
         return !g_superGlitch && (g_bInput && (*(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 2));
     }
 
-    public static void cz(Level* h, bool ready, sbyte c_ready)
+    public static void SetMove(Level* h, bool pending, sbyte move)
     {
-        *(bool*)((long)h + 33L) = ready;
-        *(sbyte*)((long)h + 32L) = c_ready;
+        *(bool*)((long)h + 33L) = pending;
+        *(sbyte*)((long)h + 32L) = move;
     }
 
-    public static bool db(Level* h, sbyte direction, sbyte orient)
+    public static bool CheckMove(Level* h, sbyte direction, sbyte orient)
     {
         bool result;
         bool allowed;
@@ -868,14 +868,14 @@ internal unsafe partial class Module
         int ypos;
         int xpos1;
         var xpos2 = xpos;
-        int ypos1;
+        int above;
         int below;
         int orientCode;
         var back = xpos - 1;
         var forward = xpos + 1;
         ypos = Module.ypos;
         xpos1 = ypos;
-        ypos1 = ypos - 1;
+        above = ypos - 1;
         below = ypos + 1;
 
         if ((g_superGlitch))
@@ -908,7 +908,7 @@ internal unsafe partial class Module
                     }
                     break;
                 case (18):
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) != 1)
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) != 1)
                     {
                         allowed = false;
                     }
@@ -930,7 +930,7 @@ internal unsafe partial class Module
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -980,7 +980,7 @@ internal unsafe partial class Module
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -994,7 +994,7 @@ internal unsafe partial class Module
                     }
                     break;
                 case (18):
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)ypos1 * 4L) != 1)
+                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) != 1)
                     {
                         allowed = false;
                     }
@@ -1054,7 +1054,7 @@ internal unsafe partial class Module
     public static bool keyboard_handler(uint keystroke)
     {
         bool result = false;
-        var c_mode = av;
+        var c_mode = phase;
         switch(c_mode)
         {
             case 0:
@@ -1070,10 +1070,10 @@ internal unsafe partial class Module
         return result;
     }
 
-    public static unsafe void* dm(CClippedSprite* h, uint i)
+    public static unsafe void* Destroy(CClippedSprite* h, uint flags)
     {
-        dp(h);
-        if ((i & 1u) != 0)
+        Destruct(h);
+        if ((flags & 1u) != 0)
         {
             delete(h);
         }
@@ -1082,10 +1082,10 @@ internal unsafe partial class Module
         return result;
     }
 
-    public static unsafe void* dn(CSoundManager* h, uint i)
+    public static unsafe void* Destroy(CSoundManager* h, uint flags)
     {
-        fl(h);
-        if ((i & 1u) != 0)
+        Destruct(h);
+        if ((flags & 1u) != 0)
         {
             delete(h);
         }
@@ -1094,12 +1094,12 @@ internal unsafe partial class Module
         return result;
     }
 
-    public static unsafe void dp(CClippedSprite* h)
+    public static unsafe void Destruct(CClippedSprite* h)
     {
-        ca((CBaseSprite*)h);
+        Destruct((CBaseSprite*)h);
     }
 
-    public static void dt(CObject* h, int xdelta, int ydelta)
+    public static void Accelerate(CObject* h, int xdelta, int ydelta)
     {
         *(int*)((long)h + 12L) = *(int*)((long)h + 12L) + xdelta;
         if (*(int*)((long)h + 12L) < *(int*)((long)h + 40L))
@@ -1121,34 +1121,34 @@ internal unsafe partial class Module
         }
     }
 
-    public static void dv(CObject* h, bool direction)
+    public static void SetDirection(CObject* h, bool direction)
     {
         *(bool*)((long)h + 100L) = direction;
         *(sbyte*)((long)h + 77L) = 1;
     }
 
-    public static void dv(CObject* h, int frame)
+    public static void SetFrame(CObject* h, int frame)
     {
         *(int*)((long)h + 56L) = frame;
     }
 
-    public static void dw(Button* h, int frame)
+    public static void SetFrame(Button* h, int frame)
     {
         if (frame == 1)
         {
-            fo(SoundManager, 1, 0);
+            Play(SoundManager, 1, 0);
         }
 
         *(int*)((long)h + 56L) = frame;
     }
 
-    public static void dx(CObject* h, int xdelta, int ydelta)
+    public static void Move(CObject* h, int xdelta, int ydelta)
     {
         *(int*)((long)h + 4L) = *(int*)((long)h + 4L) + xdelta;
         *(int*)((long)h + 8L) = *(int*)((long)h + 8L) + ydelta;
     }
 
-    public static void ef(SidePanel* h, int frame, sbyte direction)
+    public static void SlideStep(SidePanel* h, int frame, sbyte direction)
     {
         int int100;
 
@@ -1185,7 +1185,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static void eg(SidePanel* h, int blockFrame, bool direction)
+    public static void RollStep(SidePanel* h, int blockFrame, bool direction)
     {
         int int100; 
 
@@ -1194,16 +1194,16 @@ internal unsafe partial class Module
             switch (blockFrame)
             {
             case 0:
-                dx((CObject*)h, 9, 0);
+                Move((CObject*)h, 9, 0);
                 break;
             case 1:
-                dx((CObject*)h, 10, 0);
+                Move((CObject*)h, 10, 0);
                 break;
             case 2:
-                dx((CObject*)h, 9, 0);
+                Move((CObject*)h, 9, 0);
                 break;
             case 3:
-                dx((CObject*)h, 10, 0);
+                Move((CObject*)h, 10, 0);
                 break;
             }
         }
@@ -1212,16 +1212,16 @@ internal unsafe partial class Module
             switch (blockFrame)
             {
             case 0:
-                dx((CObject*)h, -9, 0);
+                Move((CObject*)h, -9, 0);
                 break;
             case 1:
-                dx((CObject*)h, -10, 0);
+                Move((CObject*)h, -10, 0);
                 break;
             case 2:
-                dx((CObject*)h, -9, 0);
+                Move((CObject*)h, -9, 0);
                 break;
             case 3:
-                dx((CObject*)h, -10, 0);
+                Move((CObject*)h, -10, 0);
                 break;
             }
         }
@@ -1234,48 +1234,48 @@ internal unsafe partial class Module
             case 0:
                 if (direction)
                 {
-                    dx((CObject*)h, -1, -2);
+                    Move((CObject*)h, -1, -2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 1, -2);
+                    Move((CObject*)h, 1, -2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 10:
                 if (direction)
                 {
-                    dx((CObject*)h, 7, 4);
+                    Move((CObject*)h, 7, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 7, 6);
+                    Move((CObject*)h, 7, 6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 16:
                 if (direction)
                 {
-                    dx((CObject*)h, -7, 6);
+                    Move((CObject*)h, -7, 6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -6, 4);
+                    Move((CObject*)h, -6, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 18:
                 if (direction)
                 {
-                    dx((CObject*)h, 1, 12);
+                    Move((CObject*)h, 1, 12);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -1, 12);
+                    Move((CObject*)h, -1, 12);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
@@ -1288,48 +1288,48 @@ internal unsafe partial class Module
             case 0:
                 if (direction)
                 {
-                    dx((CObject*)h, -7, -6);
+                    Move((CObject*)h, -7, -6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 3, -4);
+                    Move((CObject*)h, 3, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 10:
                 if (direction)
                 {
-                    dx((CObject*)h, 1, -12);
+                    Move((CObject*)h, 1, -12);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 5, 4);
+                    Move((CObject*)h, 5, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 16:
                 if (direction)
                 {
-                    dx((CObject*)h, -1, 2);
+                    Move((CObject*)h, -1, 2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -5, -2);
+                    Move((CObject*)h, -5, -2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 18:
                 if (direction)
                 {
-                    dx((CObject*)h, 6, -4);
+                    Move((CObject*)h, 6, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -3, 6);
+                    Move((CObject*)h, -3, 6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
@@ -1342,48 +1342,48 @@ internal unsafe partial class Module
             case 0:
                 if (direction)
                 {
-                    dx((CObject*)h, -5, -4);
+                    Move((CObject*)h, -5, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 5, -4);
+                    Move((CObject*)h, 5, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 10:
                 if (direction)
                 {
-                    dx((CObject*)h, 3, -6);
+                    Move((CObject*)h, 3, -6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 3, 4);
+                    Move((CObject*)h, 3, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 16:
                 if (direction)
                 {
-                    dx((CObject*)h, -3, 4);
+                    Move((CObject*)h, -3, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -4, -6);
+                    Move((CObject*)h, -4, -6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 18:
                 if (direction)
                 {
-                    dx((CObject*)h, 5, 2);
+                    Move((CObject*)h, 5, 2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -5, 2);
+                    Move((CObject*)h, -5, 2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
@@ -1396,48 +1396,48 @@ internal unsafe partial class Module
             case 0:
                 if (direction)
                 {
-                    dx((CObject*)h, -3, -4);
+                    Move((CObject*)h, -3, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 7, -6);
+                    Move((CObject*)h, 7, -6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 10:
                 if (direction)
                 {
-                    dx((CObject*)h, 5, -2);
+                    Move((CObject*)h, 5, -2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, 1, 2);
+                    Move((CObject*)h, 1, 2);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
             case 16:
                 if (direction)
                 {
-                    dx((CObject*)h, -5, 4);
+                    Move((CObject*)h, -5, 4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -1, -12);
+                    Move((CObject*)h, -1, -12);
                     *(int*)((long)h + 56L) = 15;
                 }
                 break;
             case 18:
                 if (direction)
                 {
-                    dx((CObject*)h, 4, 6);
+                    Move((CObject*)h, 4, 6);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) + 1;
                 }
                 else
                 {
-                    dx((CObject*)h, -7, -4);
+                    Move((CObject*)h, -7, -4);
                     *(int*)((long)h + 56L) = *(int*)((long)h + 56L) - 1;
                 }
                 break;
@@ -1526,7 +1526,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static int ex(CObjectManager* h, int x1, int y1, int x2, int y2)
+    public static int Distance(CObjectManager* h, int x1, int y1, int x2, int y2)
     {
         int result;
 
@@ -1549,29 +1549,29 @@ internal unsafe partial class Module
     }
 
     [SpecialName]
-    public static CRandom* fg(CRandom* h)
+    public static CRandom* Construct(CRandom* h)
     {
-        fh(h);
+        Seed(h);
         return h;
     }
 
-    public static void fh(CRandom* h)
+    public static void Seed(CRandom* h)
     {
         srand(timeGetTime());
         *(int*)h = 0;
     }
 
-    public static int fi(CRandom* h, int i, int j)
+    public static int Number(CRandom* h, int low, int high)
     {
         int result;
 
         *(int*)h = *(int*)h + 1;
         if (*(int*)h > 1000)
         {
-            fh(h);
+            Seed(h);
         }
         int k;
-        if (j < 32767)
+        if (high < 32767)
         {
             k = rand();
         }
@@ -1579,12 +1579,12 @@ internal unsafe partial class Module
         {
             k = rand() << 15 | rand();
         }
-        result = k % (j - i + 1) + i;
+        result = k % (high - low + 1) + low;
 
         return result;
     }
 
-    public static void fp(CSoundManager* h)
+    public static void Stop(CSoundManager* h)
     {
         int i;
 
@@ -1595,23 +1595,23 @@ internal unsafe partial class Module
 
         for (i = 0; i < *(int*)h; i++)
         {
-            fp(h, i);
+            Stop(h, i);
         }
     }
 
-    public static void fv(CTimer* h)
+    public static void Start(CTimer* h)
     {
         *(int*)((long)h + 4L) = (int)timeGetTime();
     }
 
-    public static int fw(CTimer* h)
+    public static int Elapsed(CTimer* h)
     {
         int result = (int)timeGetTime() - *(int*)((long)h + 4L);
         return result;
     }
 
     [SpecialName]
-    public static CViewPoint* fy(CViewPoint* h)
+    public static CViewPoint* Construct(CViewPoint* h)
     {
         *(int*)((long)h + 8L) = 0;
         *(int*)h = 0;
@@ -1619,7 +1619,7 @@ internal unsafe partial class Module
         return h;
     }
 
-    public static void fz(CViewPoint* h, int x)
+    public static void Follow(CViewPoint* h, int x)
     {
         if (*(int*)((long)h + 8L) < x)
         {
@@ -1646,7 +1646,7 @@ internal unsafe partial class Module
         }
     }
 
-    public static int ga(CViewPoint* h, int x)
+    public static int ScreenX(CViewPoint* h, int x)
     {
         int result;
 
@@ -1663,7 +1663,7 @@ internal unsafe partial class Module
         return result;
     }
 
-    public static void gb(CViewPoint* h, int* x)
+    public static void Normalize(CViewPoint* h, int* x)
     {
         while (*x < 0)
         {

@@ -8,7 +8,7 @@ public unsafe class PlayTests
         StartTests.Run("");
         Module.InitDirectDraw(null);
         Module.LoadImages();
-        Module.SoundManager = Module.fk((CSoundManager*)Module.@new(528), null);
+        Module.SoundManager = Module.Construct((CSoundManager*)Module.@new(528), null);
         Module.LoadSounds();
         Module.menuItem = set;
         foreach (var key in new uint[] { introKey, 13 })
@@ -25,7 +25,7 @@ public unsafe class PlayTests
     static void Press(uint key)
     {
         Module.keyboard_handler(key);
-        for (var frame = 0; frame < 400 && Module.av == 2 && (!Module.g_bDone || *(bool*)((long)Module.CurrentLevel + 33L) || Module.cx(Module.CurrentLevel)); frame++)
+        for (var frame = 0; frame < 400 && Module.phase == 2 && (!Module.g_bDone || *(bool*)((long)Module.CurrentLevel + 33L) || Module.ShouldFall(Module.CurrentLevel)); frame++)
         {
             *(int*)((long)Module.Timer + 4L) -= 40;
             Module.ProcessFrame();
@@ -34,7 +34,7 @@ public unsafe class PlayTests
 
     static int LevelNumber => *(int*)((long)Module.CurrentLevel + 52L);
 
-    static char Orientation => (char)Module.cl(Module.Player);
+    static char Orientation => (char)Module.Orientation(Module.Player);
 
     static void Cell(int x, int y, int value) => *(int*)((long)Module.CurrentLevel + 68L + x * 28L + y * 4L) = value;
 
@@ -46,9 +46,9 @@ public unsafe class PlayTests
         {
             Press(39);
         }
-        Assert.Equal((2, 6, 1), (Module.av, Module.xpos, Module.ypos));
+        Assert.Equal((2, 6, 1), (Module.phase, Module.xpos, Module.ypos));
         Press(39);
-        Assert.Equal(1, Module.av);
+        Assert.Equal(1, Module.phase);
     }
 
     [Fact]
@@ -72,7 +72,7 @@ public unsafe class PlayTests
     {
         Start('A', 1);
         Press(39);
-        Assert.Equal((2, 2), (Module.av, LevelNumber));
+        Assert.Equal((2, 2), (Module.phase, LevelNumber));
         Assert.Equal((4, 5), (Module.xpos, Module.ypos));
     }
 

@@ -16,7 +16,7 @@ public unsafe class StartTests
     {
         var output = new StringWriter();
         var stdout = Console.Out;
-        Module.av = Module.menuItem = Module.levelSet = 0;
+        Module.phase = Module.menuItem = Module.levelSet = 0;
         Module.g_Glitch = Module.g_Dratenia = false;
         Directory.SetCurrentDirectory(folder ?? AppContext.BaseDirectory);
         Console.SetIn(new StringReader(keys.Replace(' ', '\n')));
@@ -66,10 +66,10 @@ public unsafe class StartTests
         }
         File.WriteAllText(Path.Combine(folder, "noise.wav"), "RIFF, but no WAVE");
         Assert.Equal(new[] { Intro, Menu, MenuSecond }, Run("A DOWN", folder));
-        var sounds = Module.fk((CSoundManager*)Module.@new(528), null);
+        var sounds = Module.Construct((CSoundManager*)Module.@new(528), null);
         fixed (byte* noise = "noise.wav"u8)
         {
-            Assert.False(Module.fm(sounds, (sbyte*)noise));
+            Assert.False(Module.Load(sounds, (sbyte*)noise));
         }
         Assert.Equal(0, *(int*)sounds);
         Directory.Delete(folder, true);
