@@ -195,26 +195,22 @@ internal unsafe partial class Module
 
     public static int FrameCount(CBaseSprite* h)
     {
-        int result = *(int*)((long)h + 8L);
-        return result;
+        return *(int*)((long)h + 8L);
     }
 
     public static int Height(CBaseSprite* h)
     {
-        int result = *(int*)((long)h + 16L);
-        return result;
+        return *(int*)((long)h + 16L);
     }
 
     public static int Width(CBaseSprite* h)
     {
-        int result = *(int*)((long)h + 12L);
-        return result;
+        return *(int*)((long)h + 12L);
     }
 
     public static sbyte Orientation(SidePanel* h)
     {
-        sbyte result = *(sbyte*)((long)h + 104L);
-        return result;
+        return *(sbyte*)((long)h + 104L);
     }
 
     [SpecialName]
@@ -847,10 +843,8 @@ internal unsafe partial class Module
 
     public static bool ShouldFall(Level* h)
     {
-        int ypos, xpos;
-        xpos = Module.xpos;
-        ypos = Module.ypos + 1;
-        return !g_superGlitch && (g_bInput && (*(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)ypos * 4L) != 2));
+        var below = ypos + 1;
+        return !g_superGlitch && (g_bInput && (*(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 2));
     }
 
     public static void SetMove(Level* h, bool pending, sbyte move)
@@ -863,18 +857,13 @@ internal unsafe partial class Module
     {
         bool result;
         bool allowed;
-        int orientIndex;
         int xpos = Module.xpos;
         int ypos;
-        int xpos1;
-        var xpos2 = xpos;
         int above;
         int below;
-        int orientCode;
         var back = xpos - 1;
         var forward = xpos + 1;
         ypos = Module.ypos;
-        xpos1 = ypos;
         above = ypos - 1;
         below = ypos + 1;
 
@@ -885,16 +874,14 @@ internal unsafe partial class Module
         else if(direction == 114)
         {
             allowed = true;
-            orientCode = orient;
-            orientIndex = orientCode - 98;
-            switch(orientIndex)
+            switch(orient - 98)
             {
                 case 0:
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 2)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 2)
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)ypos * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -908,7 +895,7 @@ internal unsafe partial class Module
                     }
                     break;
                 case (18):
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) != 1)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)above * 4L) != 1)
                     {
                         allowed = false;
                     }
@@ -926,11 +913,11 @@ internal unsafe partial class Module
                     }
                     break;
                 case (16):
-                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) != 1)
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)ypos * 4L) != 1)
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)above * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -953,12 +940,10 @@ internal unsafe partial class Module
         else if(direction == 108)
         {
             allowed = true;
-            orientCode = orient;
-            orientIndex = orientCode - 98;
-            switch(orientIndex)
+            switch(orient - 98)
             {
                 case 0:
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos2 * 28L + (long)below * 4L) != 2)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 1 && *(int*)((long)h + 68L + (long)xpos * 28L + (long)below * 4L) != 2)
                     {
                         allowed = false;
                     }
@@ -980,7 +965,7 @@ internal unsafe partial class Module
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)above * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -994,11 +979,11 @@ internal unsafe partial class Module
                     }
                     break;
                 case (18):
-                    if (*(int*)((long)h + 68L + (long)xpos2 * 28L + (long)above * 4L) != 1)
+                    if (*(int*)((long)h + 68L + (long)xpos * 28L + (long)above * 4L) != 1)
                     {
                         allowed = false;
                     }
-                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)xpos1 * 4L) == 1)
+                    if (*(int*)((long)h + 68L + (long)forward * 28L + (long)ypos * 4L) == 1)
                     {
                         allowed = false;
                     }
@@ -1027,8 +1012,7 @@ internal unsafe partial class Module
     }
     public static int dc(Level* h)
     {
-        int result = *(int*)((long)h + 28L);
-        return result;
+        return *(int*)((long)h + 28L);
     }
 
     public static void resetVariables()
@@ -1054,8 +1038,7 @@ internal unsafe partial class Module
     public static bool keyboard_handler(uint keystroke)
     {
         bool result = false;
-        var c_mode = phase;
-        switch(c_mode)
+        switch(phase)
         {
             case 0:
                 intro_keyboard_handler(keystroke);
@@ -1078,8 +1061,7 @@ internal unsafe partial class Module
             delete(h);
         }
 
-        var result = (void*)h;
-        return result;
+        return h;
     }
 
     public static unsafe void* Destroy(CSoundManager* h, uint flags)
@@ -1090,8 +1072,7 @@ internal unsafe partial class Module
             delete(h);
         }
 
-        var result = (void*)h;
-        return result;
+        return h;
     }
 
     public static unsafe void Destruct(CClippedSprite* h)
@@ -1150,11 +1131,7 @@ internal unsafe partial class Module
 
     public static void SlideStep(SidePanel* h, int frame, sbyte direction)
     {
-        int int100;
-
-        int100 = direction;
-
-        switch (int100 - 100)
+        switch (direction - 100)
         {
         case 0:
             if (frame != 1 && frame != 5)
@@ -1187,8 +1164,6 @@ internal unsafe partial class Module
 
     public static void RollStep(SidePanel* h, int blockFrame, bool direction)
     {
-        int int100; 
-
         if (direction)
         {
             switch (blockFrame)
@@ -1228,8 +1203,7 @@ internal unsafe partial class Module
         switch (blockFrame)
         {
         case 0:
-            int100 = *(sbyte*)((long)h + 104L);
-            switch (int100 - 98)
+            switch (*(sbyte*)((long)h + 104L) - 98)
             {
             case 0:
                 if (direction)
@@ -1282,8 +1256,7 @@ internal unsafe partial class Module
             }
             break;
         case 1:
-            int100 = *(sbyte*)((long)h + 104L);
-            switch (int100 - 98)
+            switch (*(sbyte*)((long)h + 104L) - 98)
             {
             case 0:
                 if (direction)
@@ -1336,8 +1309,7 @@ internal unsafe partial class Module
             }
             break;
         case 2:
-            int100 = *(sbyte*)((long)h + 104L);
-            switch (int100 - 98)
+            switch (*(sbyte*)((long)h + 104L) - 98)
             {
             case 0:
                 if (direction)
@@ -1390,8 +1362,7 @@ internal unsafe partial class Module
             }
             break;
         case 3:
-            int100 = *(sbyte*)((long)h + 104L);
-            switch (int100 - 98)
+            switch (*(sbyte*)((long)h + 104L) - 98)
             {
             case 0:
                 if (direction)
@@ -1606,8 +1577,7 @@ internal unsafe partial class Module
 
     public static int Elapsed(CTimer* h)
     {
-        int result = (int)timeGetTime() - *(int*)((long)h + 4L);
-        return result;
+        return (int)timeGetTime() - *(int*)((long)h + 4L);
     }
 
     [SpecialName]
