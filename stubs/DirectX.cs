@@ -154,20 +154,20 @@ internal unsafe partial class Module
         return vtbl;
     }
 
-    public static partial int DirectDrawCreate(_GUID* p0, IDirectDraw** p1, IUnknown* p2)
+    public static partial int DirectDrawCreate(_GUID* lpGUID, IDirectDraw** lplpDD, IUnknown* pUnkOuter)
     {
         surfaceCount = 0;
         lastFrame = null;
-        *p1 = (IDirectDraw*)NativeMemory.Alloc((nuint)sizeof(IDirectDraw));
-        (*p1)->lpVtbl = directDrawVtbl;
+        *lplpDD = (IDirectDraw*)NativeMemory.Alloc((nuint)sizeof(IDirectDraw));
+        (*lplpDD)->lpVtbl = directDrawVtbl;
         return 0;
     }
 
-    public static partial int DirectSoundCreate(_GUID* p0, IDirectSound** p1, IUnknown* p2)
+    public static partial int DirectSoundCreate(_GUID* pcGuidDevice, IDirectSound** ppDS, IUnknown* pUnkOuter)
     {
         soundBufferCount = 0;
-        *p1 = (IDirectSound*)NativeMemory.Alloc((nuint)sizeof(IDirectSound));
-        (*p1)->lpVtbl = directSoundVtbl;
+        *ppDS = (IDirectSound*)NativeMemory.Alloc((nuint)sizeof(IDirectSound));
+        (*ppDS)->lpVtbl = directSoundVtbl;
         return 0;
     }
 

@@ -101,55 +101,55 @@ internal unsafe partial class Module
         Post(hwnd, 16, 0);
     }
 
-    public static partial void delete(void* p0) => NativeMemory.Free(p0);
-    public static partial void* @new(uint p0) => NativeMemory.Alloc(p0);
-    public static partial void* memcpy(void* p0, void* p1, uint p2)
+    public static partial void delete(void* block) => NativeMemory.Free(block);
+    public static partial void* @new(uint size) => NativeMemory.Alloc(size);
+    public static partial void* memcpy(void* dest, void* src, uint count)
     {
-        Buffer.MemoryCopy(p1, p0, p2, p2);
-        return p0;
+        Buffer.MemoryCopy(src, dest, count, count);
+        return dest;
     }
-    public static partial void* memset(void* p0, int p1, uint p2)
+    public static partial void* memset(void* dest, int c, uint count)
     {
-        NativeMemory.Fill(p0, p2, (byte)p1);
-        return p0;
+        NativeMemory.Fill(dest, count, (byte)c);
+        return dest;
     }
-    public static partial int abs(int p0) => Math.Abs(p0);
-    public static partial double sqrt(double p0) => Math.Sqrt(p0);
-    public static partial void srand(uint p0) => random = new Random((int)p0);
+    public static partial int abs(int n) => Math.Abs(n);
+    public static partial double sqrt(double x) => Math.Sqrt(x);
+    public static partial void srand(uint seed) => random = new Random((int)seed);
     public static partial int rand() => random.Next(32768);
 
-    public static partial void* CreateFileA(sbyte* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6)
+    public static partial void* CreateFileA(sbyte* lpFileName, uint dwDesiredAccess, uint dwShareMode, _SECURITY_ATTRIBUTES* lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, void* hTemplateFile)
     {
-        var access = ((p1 & 0x80000000) != 0 ? FileAccess.Read : 0) | ((p1 & 0x40000000) != 0 ? FileAccess.Write : 0);
+        var access = ((dwDesiredAccess & 0x80000000) != 0 ? FileAccess.Read : 0) | ((dwDesiredAccess & 0x40000000) != 0 ? FileAccess.Write : 0);
         try
         {
-            return StreamHandle(new FileStream(HostPath(p0), (FileMode)p4, access));
+            return StreamHandle(new FileStream(HostPath(lpFileName), (FileMode)dwCreationDisposition, access));
         }
         catch (Exception e) when (e is IOException or UnauthorizedAccessException or ArgumentException)
         {
             return (void*)-1;
         }
     }
-    public static partial int ReadFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4)
+    public static partial int ReadFile(void* hFile, void* lpBuffer, uint nNumberOfBytesToRead, uint* lpNumberOfBytesRead, _OVERLAPPED* lpOverlapped)
     {
-        *p3 = (uint)HandleStream(p0).Read(new Span<byte>(p1, (int)p2));
+        *lpNumberOfBytesRead = (uint)HandleStream(hFile).Read(new Span<byte>(lpBuffer, (int)nNumberOfBytesToRead));
         return 1;
     }
-    public static partial int CloseHandle(void* p0) => CloseStream(p0);
-    public static partial void Sleep(uint p0) => Thread.Sleep((int)p0);
+    public static partial int CloseHandle(void* hObject) => CloseStream(hObject);
+    public static partial void Sleep(uint dwMilliseconds) => Thread.Sleep((int)dwMilliseconds);
 
     public static partial uint timeGetTime() => (uint)Environment.TickCount;
-    public static partial HMMIO__* mmioOpenA(sbyte* p0, _MMIOINFO* p1, uint p2)
+    public static partial HMMIO__* mmioOpenA(sbyte* pszFileName, _MMIOINFO* pmmioinfo, uint fdwOpen)
     {
-        var path = HostPath(p0);
+        var path = HostPath(pszFileName);
         return File.Exists(path) ? (HMMIO__*)StreamHandle(File.OpenRead(path)) : null;
     }
-    public static partial int mmioRead(HMMIO__* p0, sbyte* p1, int p2) => HandleStream(p0).Read(new Span<byte>(p1, p2));
-    public static partial uint mmioClose(HMMIO__* p0, uint p1) => (uint)CloseStream(p0) - 1;
-    public static partial uint mmioDescend(HMMIO__* p0, _MMCKINFO* p1, _MMCKINFO* p2, uint p3)
+    public static partial int mmioRead(HMMIO__* hmmio, sbyte* pch, int cch) => HandleStream(hmmio).Read(new Span<byte>(pch, cch));
+    public static partial uint mmioClose(HMMIO__* hmmio, uint fuClose) => (uint)CloseStream(hmmio) - 1;
+    public static partial uint mmioDescend(HMMIO__* hmmio, _MMCKINFO* pmmcki, _MMCKINFO* pmmckiParent, uint fuDescend)
     {
-        var stream = HandleStream(p0);
-        var end = p2 != null ? p2->dwDataOffset + p2->cksize : stream.Length;
+        var stream = HandleStream(hmmio);
+        var end = pmmckiParent != null ? pmmckiParent->dwDataOffset + pmmckiParent->cksize : stream.Length;
         var header = stackalloc uint[3];
         while (stream.Position + 8 <= end)
         {
@@ -157,13 +157,13 @@ internal unsafe partial class Module
             header[2] = 0;
             stream.ReadAtLeast(new Span<byte>(header, 12), 12, false);
             var form = header[0] == 0x46464952 || header[0] == 0x5453494C;
-            var found = (p3 & 0x20) != 0 ? header[0] == 0x46464952 && header[2] == p1->fccType : (p3 & 0x10) == 0 || header[0] == p1->ckid;
+            var found = (fuDescend & 0x20) != 0 ? header[0] == 0x46464952 && header[2] == pmmcki->fccType : (fuDescend & 0x10) == 0 || header[0] == pmmcki->ckid;
             if (found)
             {
-                p1->ckid = header[0];
-                p1->cksize = header[1];
-                p1->fccType = form ? header[2] : 0;
-                p1->dwDataOffset = (uint)start + 8;
+                pmmcki->ckid = header[0];
+                pmmcki->cksize = header[1];
+                pmmcki->fccType = form ? header[2] : 0;
+                pmmcki->dwDataOffset = (uint)start + 8;
                 stream.Position = start + (form ? 12 : 8);
                 return 0;
             }
@@ -171,18 +171,18 @@ internal unsafe partial class Module
         }
         return 265;
     }
-    public static partial uint mmioAscend(HMMIO__* p0, _MMCKINFO* p1, uint p2)
+    public static partial uint mmioAscend(HMMIO__* hmmio, _MMCKINFO* pmmcki, uint fuAscend)
     {
-        HandleStream(p0).Position = p1->dwDataOffset + p1->cksize + (p1->cksize & 1);
+        HandleStream(hmmio).Position = pmmcki->dwDataOffset + pmmcki->cksize + (pmmcki->cksize & 1);
         return 0;
     }
 
-    public static partial ushort RegisterClassA(tagWNDCLASSA* p0)
+    public static partial ushort RegisterClassA(tagWNDCLASSA* lpWndClass)
     {
-        windowProcedure = p0->lpfnWndProc;
+        windowProcedure = lpWndClass->lpfnWndProc;
         return 1;
     }
-    public static partial HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11)
+    public static partial HWND__* CreateWindowExA(uint dwExStyle, sbyte* lpClassName, sbyte* lpWindowName, uint dwStyle, int X, int Y, int nWidth, int nHeight, HWND__* hWndParent, HMENU__* hMenu, HINSTANCE__* hInstance, void* lpParam)
     {
         var hwnd = (nint)NewHandle();
         var input = Console.In;
@@ -195,18 +195,18 @@ internal unsafe partial class Module
         new Thread(() => ReadKeys(input, (HWND__*)hwnd)) { IsBackground = true }.Start();
         return (HWND__*)hwnd;
     }
-    public static partial int ShowWindow(HWND__* p0, int p1)
+    public static partial int ShowWindow(HWND__* hWnd, int nCmdShow)
     {
-        windowProcedure(p0, 28, 1, 0);
+        windowProcedure(hWnd, 28, 1, 0);
         return 0;
     }
-    public static partial int UpdateWindow(HWND__* p0) => 1;
-    public static partial HWND__* SetFocus(HWND__* p0) => null;
-    public static partial int ShowCursor(int p0) => p0 != 0 ? 0 : -1;
-    public static partial HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1) => (HICON__*)NewHandle();
-    public static partial HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1) => (HICON__*)NewHandle();
-    public static partial int GetSystemMetrics(int p0) => p0 == 0 ? 640 : 480;
-    public static partial int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4)
+    public static partial int UpdateWindow(HWND__* hWnd) => 1;
+    public static partial HWND__* SetFocus(HWND__* hWnd) => null;
+    public static partial int ShowCursor(int bShow) => bShow != 0 ? 0 : -1;
+    public static partial HICON__* LoadIconA(HINSTANCE__* hInstance, sbyte* lpIconName) => (HICON__*)NewHandle();
+    public static partial HICON__* LoadCursorA(HINSTANCE__* hInstance, sbyte* lpCursorName) => (HICON__*)NewHandle();
+    public static partial int GetSystemMetrics(int nIndex) => nIndex == 0 ? 640 : 480;
+    public static partial int PeekMessageA(tagMSG* lpMsg, HWND__* hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg)
     {
         lock (messages)
         {
@@ -214,46 +214,46 @@ internal unsafe partial class Module
             {
                 return 0;
             }
-            *p0 = (p4 & 1) != 0 ? messages.Dequeue() : messages.Peek();
+            *lpMsg = (wRemoveMsg & 1) != 0 ? messages.Dequeue() : messages.Peek();
             return 1;
         }
     }
-    public static partial int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3)
+    public static partial int GetMessageA(tagMSG* lpMsg, HWND__* hWnd, uint wMsgFilterMin, uint wMsgFilterMax)
     {
-        *p0 = NextMessage(true);
-        inputInFrame |= p0->message is 256 or 16;
-        return p0->message == 18 ? 0 : 1;
+        *lpMsg = NextMessage(true);
+        inputInFrame |= lpMsg->message is 256 or 16;
+        return lpMsg->message == 18 ? 0 : 1;
     }
     public static partial int WaitMessage()
     {
         NextMessage(false);
         return 1;
     }
-    public static partial int TranslateMessage(tagMSG* p0) => 0;
-    public static partial int DispatchMessageA(tagMSG* p0) => windowProcedure(p0->hwnd, p0->message, p0->wParam, p0->lParam);
-    public static partial int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3)
+    public static partial int TranslateMessage(tagMSG* lpMsg) => 0;
+    public static partial int DispatchMessageA(tagMSG* lpMsg) => windowProcedure(lpMsg->hwnd, lpMsg->message, lpMsg->wParam, lpMsg->lParam);
+    public static partial int DefWindowProcA(HWND__* hWnd, uint Msg, uint wParam, int lParam)
     {
-        if (p1 == 16)
+        if (Msg == 16)
         {
-            DestroyWindow(p0);
+            DestroyWindow(hWnd);
         }
         return 0;
     }
-    public static partial int DestroyWindow(HWND__* p0)
+    public static partial int DestroyWindow(HWND__* hWnd)
     {
         lock (messages)
         {
             messages.Clear();
             window = null;
         }
-        windowProcedure(p0, 2, 0, 0);
+        windowProcedure(hWnd, 2, 0, 0);
         return 1;
     }
-    public static partial void PostQuitMessage(int p0) => Post(null, 18, (uint)p0);
+    public static partial void PostQuitMessage(int nExitCode) => Post(null, 18, (uint)nExitCode);
 
-    public static partial void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, int p3, int p4, uint p5)
+    public static partial void* LoadImageA(HINSTANCE__* hInst, sbyte* name, uint type, int cx, int cy, uint fuLoad)
     {
-        var path = HostPath(p1);
+        var path = HostPath(name);
         var header = File.Exists(path) ? File.ReadAllBytes(path) : Array.Empty<byte>();
         if (header.Length < 26 || header[0] != 'B' || header[1] != 'M')
         {
@@ -264,24 +264,24 @@ internal unsafe partial class Module
         bitmap[1] = BitConverter.ToInt32(header, 22);
         return bitmap;
     }
-    public static partial int GetObjectA(void* p0, int p1, void* p2)
+    public static partial int GetObjectA(void* h, int c, void* pv)
     {
-        ((int*)p2)[1] = ((int*)p0)[0];
-        ((int*)p2)[2] = ((int*)p0)[1];
-        return p1;
+        ((int*)pv)[1] = ((int*)h)[0];
+        ((int*)pv)[2] = ((int*)h)[1];
+        return c;
     }
-    public static partial int DeleteObject(void* p0)
+    public static partial int DeleteObject(void* ho)
     {
-        NativeMemory.Free(p0);
+        NativeMemory.Free(ho);
         return 1;
     }
-    public static partial HDC__* CreateCompatibleDC(HDC__* p0) => (HDC__*)NewHandle();
-    public static partial int DeleteDC(HDC__* p0) => 1;
-    public static partial void* SelectObject(HDC__* p0, void* p1) => null;
-    public static partial int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10) => 1;
-    public static partial int SetStretchBltMode(HDC__* p0, int p1) => 1;
-    public static partial int GetMapMode(HDC__* p0) => 1;
-    public static partial int SetMapMode(HDC__* p0, int p1) => 1;
-    public static partial uint SetPixel(HDC__* p0, int p1, int p2, uint p3) => p3;
-    public static partial uint GetPixel(HDC__* p0, int p1, int p2) => 0;
+    public static partial HDC__* CreateCompatibleDC(HDC__* hdc) => (HDC__*)NewHandle();
+    public static partial int DeleteDC(HDC__* hdc) => 1;
+    public static partial void* SelectObject(HDC__* hdc, void* h) => null;
+    public static partial int StretchBlt(HDC__* hdcDest, int xDest, int yDest, int wDest, int hDest, HDC__* hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, uint rop) => 1;
+    public static partial int SetStretchBltMode(HDC__* hdc, int mode) => 1;
+    public static partial int GetMapMode(HDC__* hdc) => 1;
+    public static partial int SetMapMode(HDC__* hdc, int iMode) => 1;
+    public static partial uint SetPixel(HDC__* hdc, int x, int y, uint color) => color;
+    public static partial uint GetPixel(HDC__* hdc, int x, int y) => 0;
 }

@@ -6,151 +6,151 @@ internal unsafe partial class Module
 {
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void delete(void* p0);
+    public static partial void delete(void* block);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* @new(uint p0);
+    public static partial void* @new(uint size);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int CloseHandle(void* p0);
+    public static partial int CloseHandle(void* hObject);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int ReadFile(void* p0, void* p1, uint p2, [Out] uint* p3, [Out] _OVERLAPPED* p4);
+    public static partial int ReadFile(void* hFile, void* lpBuffer, uint nNumberOfBytesToRead, [Out] uint* lpNumberOfBytesRead, [Out] _OVERLAPPED* lpOverlapped);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* CreateFileA(sbyte* p0, uint p1, uint p2, [Out] _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    public static partial void* CreateFileA(sbyte* lpFileName, uint dwDesiredAccess, uint dwShareMode, [Out] _SECURITY_ATTRIBUTES* lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, void* hTemplateFile);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* memcpy(void* p0, void* p1, uint p2);
+    public static partial void* memcpy(void* dest, void* src, uint count);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* memset(void* p0, int p1, uint p2);
+    public static partial void* memset(void* dest, int c, uint count);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DeleteObject(void* p0);
+    public static partial int DeleteObject(void* ho);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DeleteDC(HDC__* p0);
+    public static partial int DeleteDC(HDC__* hdc);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
+    public static partial int StretchBlt(HDC__* hdcDest, int xDest, int yDest, int wDest, int hDest, HDC__* hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, uint rop);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int SetStretchBltMode(HDC__* p0, int p1);
+    public static partial int SetStretchBltMode(HDC__* hdc, int mode);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* SelectObject(HDC__* p0, void* p1);
+    public static partial void* SelectObject(HDC__* hdc, void* h);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int GetMapMode(HDC__* p0);
+    public static partial int GetMapMode(HDC__* hdc);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int SetMapMode(HDC__* p0, int p1);
+    public static partial int SetMapMode(HDC__* hdc, int iMode);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HDC__* CreateCompatibleDC(HDC__* p0);
+    public static partial HDC__* CreateCompatibleDC(HDC__* hdc);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int GetObjectA(void* p0, int p1, void* p2);
+    public static partial int GetObjectA(void* h, int c, void* pv);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void* LoadImageA(HINSTANCE__* p0, sbyte* p1, uint p2, int p3, int p4, uint p5);
+    public static partial void* LoadImageA(HINSTANCE__* hInst, sbyte* name, uint type, int cx, int cy, uint fuLoad);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial uint SetPixel(HDC__* p0, int p1, int p2, uint p3);
+    public static partial uint SetPixel(HDC__* hdc, int x, int y, uint color);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial uint GetPixel(HDC__* p0, int p1, int p2);
+    public static partial uint GetPixel(HDC__* hdc, int x, int y);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DirectDrawCreate(_GUID* p0, [Out] [Optional] IDirectDraw** p1, [Optional] IUnknown* p2);
+    public static partial int DirectDrawCreate(_GUID* lpGUID, [Out] [Optional] IDirectDraw** lplpDD, [Optional] IUnknown* pUnkOuter);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int GetSystemMetrics(int p0);
+    public static partial int GetSystemMetrics(int nIndex);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HWND__* CreateWindowExA(uint p0, sbyte* p1, sbyte* p2, uint p3, int p4, int p5, int p6, int p7, HWND__* p8, HMENU__* p9, HINSTANCE__* p10, void* p11);
+    public static partial HWND__* CreateWindowExA(uint dwExStyle, sbyte* lpClassName, sbyte* lpWindowName, uint dwStyle, int X, int Y, int nWidth, int nHeight, HWND__* hWndParent, HMENU__* hMenu, HINSTANCE__* hInstance, void* lpParam);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial ushort RegisterClassA(tagWNDCLASSA* p0);
+    public static partial ushort RegisterClassA(tagWNDCLASSA* lpWndClass);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HICON__* LoadCursorA(HINSTANCE__* p0, sbyte* p1);
+    public static partial HICON__* LoadCursorA(HINSTANCE__* hInstance, sbyte* lpCursorName);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HICON__* LoadIconA(HINSTANCE__* p0, sbyte* p1);
+    public static partial HICON__* LoadIconA(HINSTANCE__* hInstance, sbyte* lpIconName);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void Sleep(uint p0);
+    public static partial void Sleep(uint dwMilliseconds);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DefWindowProcA(HWND__* p0, uint p1, uint p2, int p3);
+    public static partial int DefWindowProcA(HWND__* hWnd, uint Msg, uint wParam, int lParam);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void PostQuitMessage(int p0);
+    public static partial void PostQuitMessage(int nExitCode);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int ShowCursor(int p0);
+    public static partial int ShowCursor(int bShow);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DestroyWindow(HWND__* p0);
+    public static partial int DestroyWindow(HWND__* hWnd);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     public static partial int WaitMessage();
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DispatchMessageA(tagMSG* p0);
+    public static partial int DispatchMessageA(tagMSG* lpMsg);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int TranslateMessage(tagMSG* p0);
+    public static partial int TranslateMessage(tagMSG* lpMsg);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int GetMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3);
+    public static partial int GetMessageA(tagMSG* lpMsg, HWND__* hWnd, uint wMsgFilterMin, uint wMsgFilterMax);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int PeekMessageA(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
+    public static partial int PeekMessageA(tagMSG* lpMsg, HWND__* hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HWND__* SetFocus(HWND__* p0);
+    public static partial HWND__* SetFocus(HWND__* hWnd);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int UpdateWindow(HWND__* p0);
+    public static partial int UpdateWindow(HWND__* hWnd);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int ShowWindow(HWND__* p0, int p1);
+    public static partial int ShowWindow(HWND__* hWnd, int nCmdShow);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int abs(int p0);
+    public static partial int abs(int n);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial double sqrt(double p0);
+    public static partial double sqrt(double x);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     public static partial uint timeGetTime();
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial void srand(uint p0);
+    public static partial void srand(uint seed);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
     public static partial int rand();
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int DirectSoundCreate(_GUID* p0, [Out] [Optional] IDirectSound** p1, [Optional] IUnknown* p2);
+    public static partial int DirectSoundCreate(_GUID* pcGuidDevice, [Out] [Optional] IDirectSound** ppDS, [Optional] IUnknown* pUnkOuter);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial uint mmioAscend(HMMIO__* p0, [Out] _MMCKINFO* p1, uint p2);
+    public static partial uint mmioAscend(HMMIO__* hmmio, [Out] _MMCKINFO* pmmcki, uint fuAscend);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial int mmioRead(HMMIO__* p0, sbyte* p1, int p2);
+    public static partial int mmioRead(HMMIO__* hmmio, sbyte* pch, int cch);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial uint mmioClose(HMMIO__* p0, uint p1);
+    public static partial uint mmioClose(HMMIO__* hmmio, uint fuClose);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial uint mmioDescend(HMMIO__* p0, [Out] [Optional] _MMCKINFO* p1, [In] _MMCKINFO* p2, uint p3);
+    public static partial uint mmioDescend(HMMIO__* hmmio, [Out] [Optional] _MMCKINFO* pmmcki, [In] _MMCKINFO* pmmckiParent, uint fuDescend);
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.PreserveSig)]
-    public static partial HMMIO__* mmioOpenA(sbyte* p0, [Out] _MMIOINFO* p1, uint p2);
+    public static partial HMMIO__* mmioOpenA(sbyte* pszFileName, [Out] _MMIOINFO* pmmioinfo, uint fdwOpen);
 
     [SpecialName]
     public static CBmpFileReader* Construct(CBmpFileReader* h)
