@@ -101,7 +101,7 @@ internal unsafe partial class Module
     [SpecialName]
     public static CObject* Construct(CObject* h, int x, int y, CClippedSprite* sprite)
     {
-        memset(h, 0, 104);
+        memset(h, 0, (uint)sizeof(CObject));
         *(int*)((long)h + 4L) = x;
         *(int*)((long)h + 8L) = y;
         *(CClippedSprite**)((long)h + 24L) = sprite;
@@ -236,12 +236,12 @@ internal unsafe partial class Module
         UpdateWindow(hwnd);
         SetFocus(hwnd);
         ShowCursor(0);
-        Timer = (CTimer*)@new(8);
-        CurrentLevel = Construct((Level*)@new(488));
-        Player = (SidePanel*)Construct((CObject*)@new(112), 0, 0, null);
+        Timer = (CTimer*)@new((uint)sizeof(CTimer));
+        CurrentLevel = Construct((Level*)@new((uint)sizeof(Level)));
+        Player = (SidePanel*)Construct((CObject*)@new((uint)sizeof(SidePanel)), 0, 0, null);
         for (var b = 0; b < 3; b++)
         {
-            Buttons[b] = (Button*)Construct((CObject*)@new(104), 220, 160 + 60 * b, null);
+            Buttons[b] = (Button*)Construct((CObject*)@new((uint)sizeof(Button)), 220, 160 + 60 * b, null);
         }
 
         if (!InitDirectDraw(hwnd) || !LoadImages())
@@ -250,7 +250,7 @@ internal unsafe partial class Module
             return 0;
         }
 
-        SoundManager = Construct((CSoundManager*)@new(528), hwnd);
+        SoundManager = Construct((CSoundManager*)@new((uint)sizeof(CSoundManager)), hwnd);
         LoadSounds();
         Start(Timer);
         phase = 0;
@@ -402,13 +402,13 @@ internal unsafe partial class Module
                 return false;
             }
 
-            g_pSprite[0] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 16, 38, 38);
+            g_pSprite[0] = (CClippedSprite*)Construct((CBaseSprite*)@new((uint)sizeof(CClippedSprite)), 16, 38, 38);
             for (var i = 0; i < 16; i++)
             {
                 Load((CBaseSprite*)g_pSprite[0], i, &image, 38 * i, 0);
             }
 
-            g_pSprite[1] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 3, 38, 38);
+            g_pSprite[1] = (CClippedSprite*)Construct((CBaseSprite*)@new((uint)sizeof(CClippedSprite)), 3, 38, 38);
             for (var i = 0; i < 3; i++)
             {
                 Load((CBaseSprite*)g_pSprite[1], i, &image, 38 * i, 38);
@@ -416,7 +416,7 @@ internal unsafe partial class Module
 
             for (var b = 0; b < 3; b++)
             {
-                g_pSprite[2 + b] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 2, 200, 40);
+                g_pSprite[2 + b] = (CClippedSprite*)Construct((CBaseSprite*)@new((uint)sizeof(CClippedSprite)), 2, 200, 40);
                 for (var f = 0; f < 2; f++)
                 {
                     Load((CBaseSprite*)g_pSprite[2 + b], f, &image, 200 * f, 76 + 40 * b);
@@ -433,7 +433,7 @@ internal unsafe partial class Module
                 return false;
             }
 
-            g_pSprite[5] = (CClippedSprite*)Construct((CBaseSprite*)@new(24), 1, 640, 480);
+            g_pSprite[5] = (CClippedSprite*)Construct((CBaseSprite*)@new((uint)sizeof(CClippedSprite)), 1, 640, 480);
             Load((CBaseSprite*)g_pSprite[5], 0, &image, 0, 0);
             Destruct(&image);
         }

@@ -8,7 +8,7 @@ public unsafe class PlayTests
         StartTests.Run("");
         Module.InitDirectDraw(null);
         Module.LoadImages();
-        Module.SoundManager = Module.Construct((CSoundManager*)Module.@new(528), null);
+        Module.SoundManager = Module.Construct((CSoundManager*)Module.@new((uint)sizeof(CSoundManager)), null);
         Module.LoadSounds();
         Module.menuItem = set;
         foreach (var key in new uint[] { introKey, 13 })

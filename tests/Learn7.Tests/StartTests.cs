@@ -66,7 +66,7 @@ public unsafe class StartTests
         }
         File.WriteAllText(Path.Combine(folder, "noise.wav"), "RIFF, but no WAVE");
         Assert.Equal(new[] { Intro, Menu, MenuSecond }, Run("A DOWN", folder));
-        var sounds = Module.Construct((CSoundManager*)Module.@new(528), null);
+        var sounds = Module.Construct((CSoundManager*)Module.@new((uint)sizeof(CSoundManager)), null);
         fixed (byte* noise = "noise.wav"u8)
         {
             Assert.False(Module.Load(sounds, (sbyte*)noise));
