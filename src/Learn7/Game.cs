@@ -32,7 +32,7 @@ internal unsafe partial class Module
         return *(void**)h != null;
     }
 
-    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int w, int h, int srcW, int srcH, int x, int y)
+    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int width, int height, int sourceWidth, int sourceHeight, int x, int y)
     {
         HDC__* hdc;
         var hdcImage = CreateCompatibleDC(null);
@@ -43,7 +43,7 @@ internal unsafe partial class Module
             return 0;
         }
 
-        StretchBlt(hdc, 0, 0, w, h, hdcImage, x, y, srcW, srcH, 13369376);
+        StretchBlt(hdc, 0, 0, width, height, hdcImage, x, y, sourceWidth, sourceHeight, 13369376);
         surface->lpVtbl->ReleaseDC(surface, hdc);
         DeleteDC(hdcImage);
         return 1;

@@ -187,9 +187,9 @@ internal unsafe partial class Module
         return result;
     }
 
-    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int w, int h, int x, int y)
+    public static int Draw(CBmpFileReader2* image, IDirectDrawSurface* surface, int width, int height, int x, int y)
     {
-        int result = Draw(image, surface, w, h, w, h, x, y);
+        int result = Draw(image, surface, width, height, width, height, x, y);
         return result;
     }
 
